@@ -1,0 +1,15 @@
+using Rhino;
+using Rhino.Commands;
+
+namespace UDTools.Commands
+{
+  public class UDSaveSites : Command
+  {
+    public override string EnglishName => "UDSaveSites";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      RhinoApp.WriteLine("Not yet implemented.");
+      return Result.Success;
+    }
+  }
+}
