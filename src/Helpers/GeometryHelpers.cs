@@ -7,7 +7,7 @@ using UDTools.Models;
 
 namespace UDTools.Helpers
 {
-    public class GeometryHelpers
+    public static class GeometryHelpers
     {
         public static Brep BrepWithinCurve(Brep untrimmedBrep, Curve trimCurve)
         {
@@ -33,7 +33,7 @@ namespace UDTools.Helpers
         }
 
 
-        public static void CoerceCurveDirection(Curve i)
+        public static void CoerceCurveDirection(this Curve i)
         {
             if (i.ClosedCurveOrientation() == CurveOrientation.Clockwise)
             {
@@ -41,7 +41,7 @@ namespace UDTools.Helpers
             }
         }
 
-        public static void CoerceBrepOrientation(Brep b)
+        public static void CoerceBrepOrientation(this Brep b)
         {
             b.MergeCoplanarFaces(.01);
             b.Faces.SplitKinkyFaces();
@@ -94,7 +94,7 @@ namespace UDTools.Helpers
             return ground;
         }
 
-        public static void MatchCurveDirection(Curve input, Curve guide)
+        public static void MatchCurveDirection(this Curve input, Curve guide)
         {
             if (!Curve.DoDirectionsMatch(input, guide))
             {

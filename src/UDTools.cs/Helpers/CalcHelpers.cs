@@ -10,12 +10,12 @@ namespace UDTools.Helpers
     public class CalcHelpers
     {
         // Handle conversion of GFA total to ZFA based on whether g0or uppoer floor.
-        public static int GFAToZFA(int area, bool isGround, bool isResidential)
+        public static int GFAToZFA(int area, bool isGround = false, bool isRes = false)
         {
 
             // Note the difference between Residential and Commercial factors.
             var izr = UDToolsPlugin.Instance;
-            var factor = isResidential ? izr.Assumptions.ZFAFACTORRESIDENTIAL : izr.Assumptions.ZFAFACTORCOMMERCIAL;
+            var factor = isRes ? izr.Assumptions.ZFAFACTORRESIDENTIAL : izr.Assumptions.ZFAFACTORCOMMERCIAL;
             if (isGround)
             {
                 return (int)(area * izr.Assumptions.ZFAFACTORGROUND);

@@ -8,7 +8,7 @@ namespace UDTools.Commands
     public override string EnglishName => "UDSaveSites";
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      RhinoApp.WriteLine("Not yet implemented.");
+      Export.Site.CSV();
       return Result.Success;
     }
   }

@@ -57,13 +57,16 @@ namespace UDTools.Connectors
           // Sanitize the incoming data
           // ID is enclosed in double quotes so let's remove those first
           string scenarioName = request.body.Trim(new char[] { '\"' });
+          plugin.ScenarioTable.Add(new Models.Scenario(scenarioName));
 
           RhinoApp.WriteLine("Added new Scenario {0}", scenarioName);
           break;
         case "generateEnvelope":
+          Commands.UDGenerateEnvelope.RunBaseCommand(doc);
           RhinoApp.WriteLine("Generated new envelope for the current site/scenario.");
           break;
         case "generateMassing":
+          Commands.UDGenerateMassing.GenerateSingleMassing(doc, plugin.SiteTable[plugin.SiteCurrent], plugin.ScenarioTable[plugin.ScenarioCurrent]);
           RhinoApp.WriteLine("Generated massing for the current site/scenario.");
           break;
         case "getRWCDS":

@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using Rhino;
 using Rhino.UI;
 using UDTools.Models;
-using UDTools.Misc;
 
 namespace UDTools.Export
 {

@@ -8,7 +8,6 @@ using Rhino.FileIO;
 using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
-using UDTools.Models.Storage;
 using System.Runtime.CompilerServices;
 using UDTools.Helpers;
 using UDTools.Commands;

@@ -6,7 +6,6 @@ using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.UI;
 using UDTools.Connectors;
-using UDTools.Connectors.Models;
 
 
 namespace UDTools.Commands

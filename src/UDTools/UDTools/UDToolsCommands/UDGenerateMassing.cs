@@ -8,7 +8,6 @@ using System;
 using System.Linq;
 
 using UDTools.Connectors;
-using UDTools.Connectors.Models;
 using UDTools.Helpers;
 using UDTools.Models;
 

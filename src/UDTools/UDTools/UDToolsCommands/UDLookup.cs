@@ -4,7 +4,6 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
-using UDTools.Connectors.Models;
 using UDTools.Helpers;
 using System;
 using System.Diagnostics;
