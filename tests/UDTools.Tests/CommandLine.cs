@@ -85,6 +85,13 @@ namespace UDTools.Tests
             return opened;
         }
 
+        // Opens the test block (answering No to RestoreModel), then restores its lots from the PLUTO CSV.
+        public static object[] OpenBlock(params object[] lines)
+        {
+            return new object[] { "Open", Model, "No", "UDRestoreModel", "Source=Pluto", "", Path.Combine(Data, "model", "pluto.csv") }
+                .Concat(lines).ToArray();
+        }
+
         public static string Temp(string name) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "-" + name);
     }
 }

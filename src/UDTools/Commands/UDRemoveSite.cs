@@ -36,6 +36,7 @@ namespace UDTools.Commands
       var removeSite = listOfSites.Single();
 
       // remove the site
+      plugin.SiteCurrent = 0;
       plugin.SiteTable.Remove(removeSite);
       RhinoApp.WriteLine("Successfully removed Site {0}.", removeSiteID);
       doc.Views.Redraw();

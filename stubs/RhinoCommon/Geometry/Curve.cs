@@ -105,7 +105,7 @@ namespace Rhino.Geometry
                 var d = Pts[i + 1] - Pts[i];
                 double u = d * d == 0 ? 0 : Math.Max(0, Math.Min(1, (testPoint - Pts[i]) * d / (d * d)));
                 double dist = (Pts[i] + d * u).DistanceTo(testPoint);
-                if (dist <= best)
+                if (dist < best)
                 {
                     best = dist;
                     t = i + u;

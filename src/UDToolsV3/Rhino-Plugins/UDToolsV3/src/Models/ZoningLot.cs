@@ -163,13 +163,13 @@ namespace UDTools.Models {
                 blockMergedContaining.ClosestPoint(segCrv.PointAtNormalizedLength(0.5), out double tMid, tolerance);
                 blockMergedContaining.ClosestPoint(segCrv.PointAtEnd, out double tEnd, tolerance);
 
-                if (tStart > 0 && tMid > 0 && tEnd > 0) {
+                if (tStart >= 0 && tMid >= 0 && tEnd >= 0) {
                     FrontLotLines.Edges2D.Add(segCrv);
 
                     Line rearLotLine = new Line(segCrv.PointAtStart, segCrv.PointAtEnd);
                     Vector3d rearLotDirection = rearLotLine.Direction;
                     frontLotLineDirections.Add(rearLotDirection);
-                } else if (tStart > 0 || tEnd > 0) { // some edge is contained in the overall block
+                } else if (tStart >= 0 || tEnd >= 0) { // some edge is contained in the overall block
                     SideLotLines.Edges2D.Add(segCrv);
                 } else {
                     remainingLotLines.Add(segCrv);

@@ -1,0 +1,148 @@
+using System;
+using System.Linq;
+using Rhino;
+using Rhino.Geometry;
+using Rhino.Geometry.Intersect;
+using UDTools.Models;
+using Xunit;
+using static UDTools.Tests.CommandLine;
+
+namespace UDTools.Tests
+{
+    public class SiteTests
+    {
+        // On the R6A block: S1, the corner lots 1 and 2 (75 x 100 ft), by districts (only Existing has a district
+        // layer, so all three are entered: R6A, R6A, R7A); S2, the interior lot 3 (25 x 100 ft), entered as R6A each.
+        static object[] TwoSites(params object[] lines) => OpenBlock(new object[]
+        {
+            "UDAddScenario", "UseDefaults",
+            "UDAddSite", "S1", "", "3012340001 3012340002", "", "", "R6A", "R6A", "R7A",
+            "UDAddSite", "S2", "", "3012340003", "", "Method=EnterEach", "", "R6A", "R6A", "R6A"
+        }.Concat(lines).ToArray());
+
+        static Site Site(string id) => Plugin.SiteTable.Single(s => s.ID == id);
+
+        // Area of the envelope's section at height z on the scenario's envelope layer, for the site's lot.
+        static double EnvelopeArea(string scenario, Site site, double z)
+        {
+            var envelope = LayerManager.GetSiteLayerBreps($"MODEL::SCN_{scenario}::envelope", site).Single();
+            var plane = Plane.WorldXY;
+            plane.OriginZ = z;
+            if (!Intersection.BrepPlane(envelope, plane, 0.01, out Curve[] curves, out Point3d[] points)) return 0;
+            return curves.Sum(c => AreaMassProperties.Compute(c).Area * (c.ClosedCurveOrientation() == CurveOrientation.Clockwise ? -1 : 1));
+        }
+
+        [Fact]
+        public void RestoringLotsFromPluto()
+        {
+            Reset();
+            var output = Type(OpenBlock());
+
+            Assert.Contains("Restored Lot 3012340042 from PLUTO", output);
+            Assert.Equal(6, Plugin.TaxLotTable.Count);
+            var lot = Plugin.TaxLotTable.Single(l => l.Name == "3012340001");
+            Assert.Equal(8640, lot.Residential);
+            Assert.Equal(2880, lot.Commercial);
+            Assert.Equal(5000, lot.TaxLotArea, 6);
+            Assert.Equal("R6A, , , ", lot.ZonesExisting);
+        }
+
+        [Fact]
+        public void AddingSitesByTaxLots()
+        {
+            Reset();
+            var output = Type(TwoSites("UDAddScenario"));
+
+            Assert.Contains("No districts found, falling back to manual entry method.", output);
+            Assert.Contains("Draw text 'S1' at (-42.5, -50.0)", output);
+            Assert.Contains("Draw text 'S2' at (7.5, -50.0)", output);
+            Assert.Contains("2 Sites are already defined. Please add Scenarios before importing or adding Sites.", output);
+            var s1 = Site("S1");
+            Assert.Equal(7500, s1.ZoningLot.Area, 6);
+            Assert.Equal(new[] { "3012340001", "3012340002" }, s1.LotIDs);
+            Assert.Equal(new[] { "R6A", "R6A", "R7A" }, Plugin.ScenarioTable.Select(s => s1.Scenarios[s].ID));
+            Assert.Equal("R6A", Site("S2").Scenarios[Plugin.ScenarioTable[2]].ID);
+        }
+
+        [Fact]
+        public void AddingASiteRequiresAScenario()
+        {
+            Reset();
+            var output = Type("UDAddSite");
+            Assert.Contains("No Scenarios are defined. Please run AddScenario or ImportSites before proceeding.", output);
+        }
+
+        [Fact]
+        public void LotLinesOfACornerAndAnInteriorLot()
+        {
+            Reset();
+            Type(TwoSites());
+
+            var corner = Site("S1").ZoningLot;
+            Assert.Equal(new[] { 75.0, 100.0 }, corner.FrontLotLines.Edges2D.Select(e => e.GetLength()).OrderBy(l => l));
+            Assert.Equal(2, corner.SideLotLines.Edges2D.Count);
+            Assert.Empty(corner.RearLotLines.Edges2D);
+            Assert.Equal(175, corner.GetFrontage(), 6);
+
+            var interior = Site("S2").ZoningLot;
+            Assert.Equal(25, interior.FrontLotLines.Edges2D.Single().PointAtStart.DistanceTo(interior.FrontLotLines.Edges2D.Single().PointAtEnd), 6);
+            Assert.Equal(-100, interior.FrontLotLines.Edges2D.Single().PointAtStart.Y, 6);
+            Assert.Equal(2, interior.SideLotLines.Edges2D.Count);
+            Assert.Equal(0, interior.RearLotLines.Edges2D.Single().PointAtStart.Y, 6);
+        }
+
+        [Fact]
+        public void AddingACustomZoningLot()
+        {
+            Reset();
+            var output = Type(OpenBlock("UDAddScenario", "Study", "UDAddSite", "C1", "Method=SelectCustom", "", "3012340004",
+                "32,-99", "", "44,-50", "21,-50", "", "32,-1", "", "", "R6A"));
+
+            Assert.Contains("Successfully registered rear lot line segment.", output);
+            var lot = Site("C1").ZoningLot;
+            Assert.True(lot.IsFictional);
+            Assert.Equal(2500, lot.Area, 6);
+            Assert.Equal(-100, lot.FrontLotLines.Edges2D.Single().PointAtEnd.Y, 6);
+            Assert.Equal(2, lot.SideLotLines.Edges2D.Count);
+            Assert.Equal(0, lot.RearLotLines.Edges2D.Single().PointAtEnd.Y, 6);
+            Assert.Equal("R6A", Site("C1").Scenarios.Single().Value.ID);
+        }
+
+        [Fact]
+        public void SettingAndRemovingSites()
+        {
+            Reset();
+            var output = Type(TwoSites("UDSetSite", "S2", "UDSetSite", "S9", "UDRemoveSite", "S1", "UDRemoveSite", "", "UDRemoveSite", "S1"));
+
+            Assert.Contains("View zoomed to (-5.0, -100.0) - (20.0, 0.0).", output);
+            Assert.Contains("Site S2 is now current.", output);
+            Assert.Contains("Site S9 not found, please try again.", output);
+            Assert.Contains("Successfully removed Site S1.", output);
+            Assert.Contains("Site  not found.", output);
+            Assert.Contains("Site S1 not found.", output);
+            Assert.Equal("S2", Plugin.SiteTable.Single().ID);
+        }
+
+        [Fact]
+        public void EnvelopesOfAnInteriorAndACornerLot()
+        {
+            Reset();
+            Type(TwoSites("UDSetScenario", "WithAction", "UDSetSite", "S2", "UDGenerateEnvelope", "UDSetScenario", "Existing", "UDSetSite", "S1", "UDGenerateEnvelope",
+                (Action)(() =>
+                {
+                    // Interior R6A lot: whole lot to 23 ft, 60 ft deep above, 15 ft setback above 60 ft, 70 ft limit.
+                    var s2 = Site("S2");
+                    Assert.Equal(2500, EnvelopeArea("WithAction", s2, 10), 3);
+                    Assert.Equal(1500, EnvelopeArea("WithAction", s2, 40), 3);
+                    Assert.Equal(1125, EnvelopeArea("WithAction", s2, 65), 3);
+                    Assert.Equal(0, EnvelopeArea("WithAction", s2, 75), 3);
+
+                    // Corner lot: 60 ft from both fronts above 23 ft (less a 15 x 40 ft inner corner), 15 ft setbacks on both.
+                    var s1 = Site("S1");
+                    Assert.Equal(7500, EnvelopeArea("Existing", s1, 10), 3);
+                    Assert.Equal(6900, EnvelopeArea("Existing", s1, 40), 3);
+                    Assert.Equal(4500, EnvelopeArea("Existing", s1, 65), 3);
+                })));
+        }
+    }
+}
