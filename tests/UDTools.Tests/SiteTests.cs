@@ -144,5 +144,87 @@ namespace UDTools.Tests
                     Assert.Equal(4500, EnvelopeArea("Existing", s1, 65), 3);
                 })));
         }
+    
+        static int Count(string layer, Site site) => LayerManager.GetSiteLayerBreps(layer, site).Count;
+
+        [Fact]
+        public void GeneratingMassings()
+        {
+            Reset();
+            var output = Type(TwoSites("UDSetScenario", "WithAction", "UDSetSite", "S2", "UDGenerateEnvelope", "UDGenerateMassing", "",
+                (Action)(() =>
+                {
+                    // R6A, FAR 3 on 2500 sq ft: a 15 ft community facility floor (ZFA 2225), then 10 ft residential
+                    // floors of 1500 sq ft (ZFA 1305) until the 7500 sq ft of ZFA runs out: four of them, 55 ft.
+                    var s2 = Site("S2");
+                    Assert.Equal(1, Count("MODEL::SCN_WithAction::COMMUNITYFACILITY::03_unknown", s2));
+                    var floors = LayerManager.GetSiteLayerBreps("MODEL::SCN_WithAction::RESIDENTIAL::02_unknown", s2);
+                    Assert.Equal(4, floors.Count);
+                    Assert.Equal(55, floors.Max(f => f.GetBoundingBox(true).Max.Z), 6);
+                }),
+                "UDSetScenario", "NoAction", "UDGenerateMassing", "Mode=StepThrough", "", "", "",
+                "UDSetScenario", "Existing", "UDGenerateMassing", "Mode=Auto", "",
+                // The corner lot's 7500 sq ft at FAR 3: the ground floor and two residential floors of 6900 sq ft.
+                (Action)(() => Assert.Equal(2, Count("MODEL::SCN_Existing::RESIDENTIAL::02_unknown", Site("S1"))))));
+
+            Assert.Contains("Using existing envelope for site S2, scenario WithAction", output);
+            Assert.Contains("Adjust parameters for Site S2", output);
+            Assert.Contains("Successfully generated massing for site S2, scenario NoAction", output);
+            Assert.Contains("Successfully generated massing for site S1, scenario Existing", output);
+        }
+
+        [Fact]
+        public void ApplyingScenarios()
+        {
+            Reset();
+            Type("UDLoadZoneRules", System.IO.Path.Combine(Data, "zoning", "rules.csv"));
+            Type(TwoSites("UDSetScenario", "WithAction", "UDSetSite", "S2", "UDGenerateMassing", "", "UDApplyScenario",
+                (Action)(() =>
+                {
+                    // The loaded R6A (FAR 3.9, base 65 ft, 85 ft): ground floor 2500 sq ft, five floors of 1500 and one of 1125.
+                    var s2 = Site("S2");
+                    Assert.Equal(2500, s2.GFA.CommunityFacility);
+                    Assert.Equal(2175, s2.ZFA.CommunityFacility);
+                    Assert.Equal(8625, s2.GFA.Residential);
+                    Assert.Equal(5 * 1305 + 978, s2.ZFA.Residential);
+                    Assert.Equal(9678, s2.ZFA.Total);
+                    Assert.Equal(8, s2.Counts.ResidentialUnits);
+                    Assert.Equal(7503 / 2500.0, s2.UtilizedFAR.Residential, 6);
+                    Assert.Equal(75, s2.Dims.HeightFromBasePlane, 6);
+                    Assert.Equal(25, s2.Dims.Frontage, 6);
+                    Assert.Equal(4, s2.ParkingRequired.SpacesResidential);
+                    Assert.Equal(2, s2.ParkingRequired.SpacesCommunityFacility);
+                    Assert.Equal(1800, s2.ParkingRequired.Area);
+                    Assert.Equal(0, s2.LoadingRequired.SpacesTotal);
+                    Assert.Equal(4, s2.BikeParkingRequired.SpacesTotal);
+                }),
+                "UDSetScenario", "Existing", "UDApplyScenario",
+                (Action)(() =>
+                {
+                    // Existing: the PLUTO areas of lots 1 and 2.
+                    var s1 = Site("S1");
+                    Assert.Equal(12780, s1.GFA.Residential);
+                    Assert.Equal(11118, s1.ZFA.Residential);
+                    Assert.Equal(2563, s1.ZFA.Commercial);
+                    Assert.Equal(15660, s1.GFA.Total);
+                    Assert.Equal(13, s1.Counts.ResidentialUnits);
+                    Assert.Equal(2, s1.Counts.Lots);
+                    Assert.Equal(12, s1.ParkingRequired.SpacesTotal);
+                })));
+        }
+
+        [Fact]
+        public void LoadingSites()
+        {
+            Reset();
+            var output = Type(OpenBlock("UDLoadSites", System.IO.Path.Combine(Data, "model", "sites.csv")));
+
+            Assert.Contains("Using existing Lot: 3012340002.", output);
+            Assert.Contains("Successfully imported 2 sites from file", output);
+            Assert.Equal(new[] { "Existing", "NoAction", "WithAction" }, Plugin.ScenarioTable.Select(s => s.ID));
+            Assert.Equal(7500, Site("S1").ZoningLot.Area, 6);
+            Assert.Equal("R7A", Site("S2").Scenarios[Plugin.ScenarioTable[2]].ID);
+            Assert.Equal("Interior", Site("S2").Note);
+        }
     }
 }
