@@ -17,7 +17,7 @@ namespace UDTools.Tests
         public static readonly string ConfigHome = Path.Combine(Path.GetTempPath(), "udtools-tests-" + Guid.NewGuid().ToString("N"));
         public static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
         public static readonly string Data = Path.Combine(Bin, "Data");
-        public static readonly string Model = Path.Combine(Data, "model", "block.3dm");
+        public static readonly string BlockModel = Path.Combine(Data, "model", "block.3dm");
         static Host host;
 
         public static UDToolsPlugin Plugin => UDToolsPlugin.Instance;
@@ -72,15 +72,18 @@ namespace UDTools.Tests
         }
 
         // Plays the operating system for Process.Start: Mono here runs a URL as a program path relative to the
-        // current directory, so a script at that path records that the command opened exactly this URL.
-        public static string Opener(string url)
+        // current directory, so a script at each URL's path records, in the returned file, which URLs were opened.
+        public static string Opener(params string[] urls)
         {
             var folder = Temp("cwd");
             var opened = Path.Combine(folder, "opened.txt");
-            var program = Path.Combine(folder, url);
-            Directory.CreateDirectory(Path.GetDirectoryName(program));
-            File.WriteAllText(program, $"#!/bin/sh\necho opened > '{opened}'\n");
-            System.Diagnostics.Process.Start("chmod", $"+x '{program}'").WaitForExit();
+            foreach (var url in urls)
+            {
+                var program = Path.Combine(folder, url);
+                Directory.CreateDirectory(Path.GetDirectoryName(program));
+                File.WriteAllText(program, $"#!/bin/sh\necho '{url}' >> '{opened}'\n");
+                System.Diagnostics.Process.Start("chmod", $"+x '{program}'").WaitForExit();
+            }
             Environment.CurrentDirectory = folder;
             return opened;
         }
@@ -88,7 +91,7 @@ namespace UDTools.Tests
         // Opens the test block (answering No to RestoreModel), then restores its lots from the PLUTO CSV.
         public static object[] OpenBlock(params object[] lines)
         {
-            return new object[] { "Open", Model, "No", "UDRestoreModel", "Source=Pluto", "", Path.Combine(Data, "model", "pluto.csv") }
+            return new object[] { "Open", BlockModel, "No", "UDRestoreModel", "Source=Pluto", "", Path.Combine(Data, "model", "pluto.csv") }
                 .Concat(lines).ToArray();
         }
 

@@ -18,7 +18,7 @@ namespace UDTools.Tests
         public void OpeningSavingAndClosingADocument()
         {
             var copy = Temp("block.3dm");
-            File.Copy(Model, copy);
+            File.Copy(BlockModel, copy);
             File.Delete(SettingsFile);
 
             var output = Type("Open", copy, "No", "Save");
@@ -65,7 +65,7 @@ namespace UDTools.Tests
             Assert.Contains("/Dashboard", page);
             Assert.Contains("Opened UDTools dashboard", output);
             Thread.Sleep(500);
-            Assert.True(File.Exists(opened));
+            Assert.Equal(new[] { "http://localhost:4649" }, File.ReadAllLines(opened));
         }
 
         [Fact]
