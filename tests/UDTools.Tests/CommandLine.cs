@@ -95,6 +95,15 @@ namespace UDTools.Tests
                 .Concat(lines).ToArray();
         }
 
+        public static void Until(Func<bool> condition) => Xunit.Assert.True(System.Threading.SpinWait.SpinUntil(condition, 20000));
+
+        // The lines of a file that a started process writes, once there are that many.
+        public static string[] Lines(string path, int count)
+        {
+            Until(() => File.Exists(path) && File.ReadAllLines(path).Length >= count);
+            return File.ReadAllLines(path);
+        }
+
         public static string Temp(string name) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "-" + name);
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using UDTools.Models;
 using Xunit;
@@ -64,8 +63,7 @@ namespace UDTools.Tests
             Assert.Contains("Dashboard Server is ON.", output);
             Assert.Contains("/Dashboard", page);
             Assert.Contains("Opened UDTools dashboard", output);
-            Thread.Sleep(500);
-            Assert.Equal(new[] { "http://localhost:4649" }, File.ReadAllLines(opened));
+            Assert.Equal(new[] { "http://localhost:4649" }, Lines(opened, 1));
         }
 
         [Fact]

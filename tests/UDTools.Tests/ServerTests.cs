@@ -26,8 +26,6 @@ namespace UDTools.Tests
             return port;
         }
 
-        static void Until(Func<bool> condition) => Assert.True(SpinWait.SpinUntil(condition, 20000));
-
         [Fact]
         public void DashboardActions()
         {

@@ -83,7 +83,7 @@ namespace UDTools.Tests
                 }),
                 "UDLookup", "3012340003", "UDLookup", "3334001", "UDLookup", "StreetView", "10,20");
 
-            Assert.Equal(3, File.ReadAllLines(opened).Length);
+            Assert.Equal(3, Lines(opened, 3).Length);
         }
 
         [Fact]
