@@ -17,8 +17,7 @@ namespace Rhino.Commands
 
     public enum RunMode
     {
-        Interactive = 0,
-        Scripted = 1
+        Interactive = 0
     }
 
     public abstract class Command
@@ -35,9 +34,7 @@ namespace Rhino.PlugIns
 {
     public enum LoadReturnCode
     {
-        Success = 1,
-        ErrorShowDialog = 0,
-        ErrorNoDialog = -1
+        Success = 1
     }
 
     public abstract class PlugIn

@@ -88,12 +88,6 @@ namespace Rhino.DocObjects
 
     public class RhinoObjectEventArgs : EventArgs
     {
-        internal RhinoObjectEventArgs(RhinoObject obj)
-        {
-            TheObject = obj;
-        }
-
-        public RhinoObject TheObject { get; }
     }
 
     public class RhinoDeselectAllObjectsEventArgs : EventArgs
@@ -171,7 +165,7 @@ namespace Rhino.DocObjects.Tables
         public Guid Add(GeometryBase geometry, ObjectAttributes attributes)
         {
             var obj = Insert(Guid.NewGuid(), geometry, attributes);
-            doc.RaiseAddObject(obj);
+            doc.RaiseAddObject();
             return obj.Id;
         }
 

@@ -34,9 +34,6 @@ namespace Rhino
 
     public enum UnitSystem
     {
-        None = 0,
-        Inches = 8,
-        Feet = 9,
-        Meters = 4
+        Feet = 9
     }
 }

@@ -73,7 +73,7 @@ namespace Rhino
             }
         }
 
-        internal void RaiseAddObject(RhinoObject obj) => Raise(AddRhinoObject, this, new RhinoObjectEventArgs(obj));
+        internal void RaiseAddObject() => Raise(AddRhinoObject, this, new RhinoObjectEventArgs());
         internal void RaiseDeselectAll() => Raise(DeselectAllObjects, this, new RhinoDeselectAllObjectsEventArgs());
 
         // Opens the document at path, or a new empty one when path is null, and raises the open events.

@@ -3,24 +3,18 @@ namespace Rhino.UI
 {
     public enum ShowMessageButton
     {
-        OK,
-        OKCancel,
         YesNo
     }
 
     public enum ShowMessageIcon
     {
-        None,
         Question
     }
 
     public enum ShowMessageResult
     {
-        None,
-        OK,
-        Cancel,
-        Yes,
-        No
+        No,
+        Yes
     }
 
     public static class Dialogs
