@@ -104,6 +104,15 @@ namespace UDTools.Tests
             return File.ReadAllLines(path);
         }
 
+        // On the R6A block: S1, the corner lots 1 and 2 (75 x 100 ft), by districts (only Existing has a district
+        // layer, so all three are entered: R6A, R6A, R7A); S2, the interior lot 3 (25 x 100 ft), entered as R6A each.
+        public static object[] TwoSites(params object[] lines) => OpenBlock(new object[]
+        {
+            "UDAddScenario", "UseDefaults",
+            "UDAddSite", "S1", "", "3012340001 3012340002", "", "", "R6A", "R6A", "R7A",
+            "UDAddSite", "S2", "", "3012340003", "", "Method=EnterEach", "", "R6A", "R6A", "R6A"
+        }.Concat(lines).ToArray());
+
         public static string Temp(string name) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "-" + name);
     }
 }

@@ -10,14 +10,6 @@ namespace UDTools.Tests
 {
     public class ExportTests
     {
-        // Two sites over three scenarios on the block, the Existing scenario current.
-        static object[] Study(params object[] lines) => OpenBlock(new object[]
-        {
-            "UDAddScenario", "UseDefaults",
-            "UDAddSite", "S1", "", "3012340001 3012340002", "", "Method=EnterEach", "", "R6A", "R6A", "R7A",
-            "UDAddSite", "S2", "", "3012340003", "", "Method=EnterEach", "", "R6A", "R6A", "R7A"
-        }.Concat(lines).ToArray());
-
         // The given columns of each row of a CSV written by CsvHelper.
         static string[][] ReadCsv(string path, params string[] columns)
         {
@@ -36,7 +28,7 @@ namespace UDTools.Tests
         {
             Reset();
             var path = Temp("rwcds.xlsx");
-            var output = Type(Study("UDExportData", "", path));
+            var output = Type(TwoSites("UDExportData", "", path));
 
             Assert.Contains($"Wrote study to {path}.", output);
             var wb = new XSSFWorkbook(path);
@@ -63,7 +55,7 @@ namespace UDTools.Tests
             Reset();
             var scenarioCsv = Temp("scenario.csv");
             var sitesCsv = Temp("sites.csv");
-            var output = Type(Study("UDExportData", "Format=ScenarioCsv", "", scenarioCsv, "UDSaveSites", sitesCsv));
+            var output = Type(TwoSites("UDExportData", "Format=ScenarioCsv", "", scenarioCsv, "UDSaveSites", sitesCsv));
 
             Assert.Contains($"Wrote scenario CSV to {scenarioCsv}.", output);
             foreach (var path in new[] { scenarioCsv, sitesCsv })

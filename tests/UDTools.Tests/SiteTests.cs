@@ -11,15 +11,6 @@ namespace UDTools.Tests
 {
     public class SiteTests
     {
-        // On the R6A block: S1, the corner lots 1 and 2 (75 x 100 ft), by districts (only Existing has a district
-        // layer, so all three are entered: R6A, R6A, R7A); S2, the interior lot 3 (25 x 100 ft), entered as R6A each.
-        static object[] TwoSites(params object[] lines) => OpenBlock(new object[]
-        {
-            "UDAddScenario", "UseDefaults",
-            "UDAddSite", "S1", "", "3012340001 3012340002", "", "", "R6A", "R6A", "R7A",
-            "UDAddSite", "S2", "", "3012340003", "", "Method=EnterEach", "", "R6A", "R6A", "R6A"
-        }.Concat(lines).ToArray());
-
         static Site Site(string id) => Plugin.SiteTable.Single(s => s.ID == id);
 
         // Area of the envelope's section at height z on the scenario's envelope layer, for the site's lot.

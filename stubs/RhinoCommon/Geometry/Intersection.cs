@@ -7,7 +7,7 @@ namespace Rhino.Geometry.Intersect
 {
     public class IntersectionEvent
     {
-        public double ParameterA { get; internal set; }
+        internal double ParameterA { get; set; }
         public double ParameterB { get; internal set; }
     }
 
