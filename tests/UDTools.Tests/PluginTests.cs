@@ -52,14 +52,17 @@ namespace UDTools.Tests
             var opened = Opener("http://localhost:4649");
             string page = null;
             Exception stopped = null;
+            Reset();
             var output = Type("UDTools", "DashboardServer",
                 (Action)(() => stopped = Record.Exception(() => new WebClient().DownloadString("http://localhost:4649/"))),
-                "DashboardServer",
+                "", "UDAddScenario", "UseDefaults", "UDTools", "DashboardServer",
                 (Action)(() => page = new WebClient().DownloadString("http://localhost:4649/")),
                 "LaunchDashboard");
 
             Assert.Contains("Dashboard Server is OFF.", output);
             Assert.IsType<WebException>(stopped);
+            Assert.Contains("Current Scenarios: Existing, NoAction, WithAction", output);
+            Assert.DoesNotContain("Command failed", output);
             Assert.Contains("Dashboard Server is ON.", output);
             Assert.Contains("/Dashboard", page);
             Assert.Contains("Opened UDTools dashboard", output);

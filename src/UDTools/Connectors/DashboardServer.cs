@@ -112,7 +112,8 @@ namespace UDTools.Connectors
         { "action", action },
         { "body", body }
       });
-      this.httpsv.WebSocketServices["/Dashboard"].Sessions.Broadcast(data);
+      if (IsRunning())
+        this.httpsv.WebSocketServices["/Dashboard"].Sessions.Broadcast(data);
     }
 
     public void Start()
