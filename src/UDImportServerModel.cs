@@ -92,7 +92,7 @@ namespace UDTools.Commands
             try
             {
                 var deserializedResponse = JsonConvert.DeserializeObject<SiteModelResponse>(response);
-                modelBytes = deserializedResponse.data;
+                modelBytes = deserializedResponse?.data ?? modelBytes;
             }
             catch (JsonReaderException ex)
             {

@@ -18,19 +18,19 @@ namespace UDTools.Connectors
     {
         // This method reads UDSites_XXXX.csv. These definitions derive from File / Import / Honeybee Format on NYC's bytes collaboration server.
         // It's a surprisingly minimal format that links Zoning Lots to Zoning Sites and rationalizes which zoning districts are in use across a scenario of study.
-        public static void Sites()
+        public static bool Sites()
         {
             var izr = UDToolsPlugin.Instance;
-
-            izr.SiteTable.Clear();
-            izr.ScenarioTable.Clear();
 
             // Get List of Free Lot names
             var lotList = RhinoDoc.ActiveDoc.Layers.Select((layer) => layer.ToString());
 
             // Nonblocking pop up. Allows user to export CSV and then import new Sites CSV and have them placed.
             var openFile = new OpenFileDialog();
-            openFile.ShowOpenDialog();
+            if (!openFile.ShowOpenDialog()) return false;
+
+            izr.SiteTable.Clear();
+            izr.ScenarioTable.Clear();
 
             using (var reader = new StreamReader(openFile.FileName))
             using (var csv = new CsvReader(reader, CultureInfo.InvariantCulture))
@@ -111,6 +111,11 @@ namespace UDTools.Connectors
                     // IZR needs to be able to handle multiple zip codes per site (for complex Sites).
                     // Lots need to become Zoning Lots when Scenario activated. This method of "Shadowing" might be the solution?
                     record.TryGetZoningLot();
+                    if (record.ZoningLot.Boundary2D == null)
+                    {
+                        RhinoApp.WriteLine($"The lots of Site {record.ID} do not form one Zoning Lot.");
+                        continue;
+                    }
                     recSites.Add(record);
                 }
 
@@ -119,15 +124,16 @@ namespace UDTools.Connectors
             }
 
             RhinoApp.WriteLine("Done reading");
+            return true;
         }
 
-        public static void Zoning()
+        public static bool Zoning()
         {
             var izr = UDToolsPlugin.Instance;
-            izr.ZoneRulesTable.Clear();
 
             var openFile = new OpenFileDialog();
-            openFile.ShowOpenDialog();
+            if (!openFile.ShowOpenDialog()) return false;
+            izr.ZoneRulesTable.Clear();
 
             using (var reader = new StreamReader(openFile.FileName))
             using (var csv = new CsvReader(reader, CultureInfo.InvariantCulture))
@@ -143,13 +149,12 @@ namespace UDTools.Connectors
             {
                 RhinoApp.WriteLine($"Added Custom Zone: {z.ID}");
             }
+            return true;
         }
 
-        public static void LoadTaxLotAttributes(RhinoDoc doc)
+        public static bool LoadTaxLotAttributes(RhinoDoc doc)
         {
             var izr = UDToolsPlugin.Instance;
-
-            izr.TaxLotTable.Clear();
 
             var (xLoc, yLoc, rhColor) = LayerManager.GetBaseLayerProperties(BaseLayer.TaxLot);
             // Collect lot objects on the layer outlined in the addon file
@@ -157,7 +162,8 @@ namespace UDTools.Connectors
             var nameList = cached.Select(o => o.Name);
 
             var dialog = new OpenFileDialog();
-            dialog.ShowOpenDialog();
+            if (!dialog.ShowOpenDialog()) return false;
+            izr.TaxLotTable.Clear();
 
             // Due to some tomfoolery with C#'s weak CSVRecord model, we need to pass an annonymous object
             // Probably, the case of the header cells is inconsistent in our CSVs, The below will specify whats
@@ -194,6 +200,7 @@ namespace UDTools.Connectors
 
 
             }
+            return true;
         }
 
         // Export Current Scenario to CSV

@@ -10,7 +10,7 @@ using NetTopologySuite.IO.Esri.Dbf.Fields;
 
 namespace DotSpatial.Data
 {
-    public interface IFeatureSet
+    public interface IFeatureSet : IDisposable
     {
         Extent Extent { get; }
         IList<IFeature> Features { get; }
@@ -37,6 +37,11 @@ namespace DotSpatial.Data
     {
         public Extent Extent { get; private set; }
         public IList<IFeature> Features { get; } = new List<IFeature>();
+
+        // The features are read into memory when opened, so no file stays open.
+        public void Dispose()
+        {
+        }
 
         // Reads the .shp and .dbf next to each other at path.
         public static IFeatureSet Open(string path)

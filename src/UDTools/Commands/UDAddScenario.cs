@@ -35,6 +35,8 @@ namespace UDTools.Commands
       GetResult get_rc = gs.Get();
       if (gs.CommandResult() != Result.Success)
         return gs.CommandResult();
+      if (get_rc == GetResult.Nothing)
+        return Result.Cancel;
 
       // Default Scenario specified
       if (get_rc == GetResult.Option)

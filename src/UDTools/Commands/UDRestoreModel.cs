@@ -52,11 +52,11 @@ namespace UDTools.Commands
       // do the thing
       if (localListIndex == 1)
       {
-        UDToolsShapefile.LoadTaxLotAttributes(doc);
+        if (!UDToolsShapefile.LoadTaxLotAttributes(doc)) return Result.Cancel;
       }
       else if (localListIndex == 2)
       {
-        UDToolsCSV.LoadTaxLotAttributes(doc);
+        if (!UDToolsCSV.LoadTaxLotAttributes(doc)) return Result.Cancel;
       }
       else
       {

@@ -59,7 +59,7 @@ namespace UDTools.Commands
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       var plugin = UDToolsPlugin.Instance;
-      var result = Result.Cancel;
+      var result = Result.Success;
 
       // print the requirements
       RhinoApp.WriteLine("Current use table:");

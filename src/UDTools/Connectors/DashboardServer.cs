@@ -74,12 +74,11 @@ namespace UDTools.Connectors
 
         if (pathMatch != null)
         {
-          StreamReader stream = new StreamReader(assembly.GetManifestResourceStream(pathMatch));
+          using BinaryReader stream = new BinaryReader(assembly.GetManifestResourceStream(pathMatch));
           var matchedRoutes = routes.Where(t => pathMatch.EndsWith(t.Key)).Select(t => t.Value);
           res.ContentType = matchedRoutes.First();
           res.ContentEncoding = Encoding.UTF8;
-          string returnString = stream.ReadToEnd();
-          contents = System.Text.Encoding.UTF8.GetBytes(returnString);
+          contents = stream.ReadBytes((int)stream.BaseStream.Length);
         }
 
         else

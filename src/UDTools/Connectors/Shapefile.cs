@@ -21,7 +21,7 @@ namespace UDTools.Connectors
       UDToolsPlugin plugin = UDToolsPlugin.Instance;
 
       OpenFileDialog ofd = new OpenFileDialog();
-      ofd.ShowOpenDialog();
+      if (!ofd.ShowOpenDialog()) return Rhino.Commands.Result.Cancel;
       string path = ofd.FileName;
       ProjectionInfo fileProjInfo = ProjectionInfo.Open(ofd.FileName.Replace(".shp", ".prj"));
       string targetCoords = "NAD_1983_StatePlane_New_York_Long_Island_FIPS_3104_Feet";
@@ -32,7 +32,7 @@ namespace UDTools.Connectors
         return Rhino.Commands.Result.Failure;
       }
       // Get shapefile geometry
-      IFeatureSet fs = FeatureSet.Open(ofd.FileName);
+      using IFeatureSet fs = FeatureSet.Open(ofd.FileName);
 
       Point3d origin = new Point3d(0, 0, 0);
 
@@ -70,10 +70,9 @@ namespace UDTools.Connectors
       return Rhino.Commands.Result.Success;
     }
 
-    public static void LoadTaxLotAttributes(RhinoDoc doc)
+    public static bool LoadTaxLotAttributes(RhinoDoc doc)
     {
       UDToolsPlugin plugin = UDToolsPlugin.Instance;
-      plugin.TaxLotTable.Clear();
 
       var (taxlotName, taxlotLayer, taxlotColor) = LayerManager.GetBaseLayerProperties(BaseLayer.TaxLot);
       var objects = LayerManager.GetLayerObjects(doc, taxlotLayer);
@@ -81,9 +80,10 @@ namespace UDTools.Connectors
       var objectNames = objects.Select(o => o.Name);
 
       OpenFileDialog ofd = new OpenFileDialog();
-      ofd.ShowOpenDialog();
+      if (!ofd.ShowOpenDialog()) return false;
+      plugin.TaxLotTable.Clear();
 
-      IFeatureSet fs = FeatureSet.Open(ofd.FileName);
+      using IFeatureSet fs = FeatureSet.Open(ofd.FileName);
 
       foreach (IFeature feature in fs.Features)
       {
@@ -101,6 +101,7 @@ namespace UDTools.Connectors
           RhinoApp.WriteLine("Restored Lot {0} from MapPLUTO", pl.BBL.ToString());
         }
       }
+      return true;
     }
 
     public static PolylineCurve DotSpatialToRhino(IBasicGeometry p, double shiftX = 0, double shiftY = 0, double shiftZ = 0)

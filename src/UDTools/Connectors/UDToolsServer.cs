@@ -105,6 +105,7 @@ namespace UDTools.Connectors
           case BaseLayer.TaxLot:
             var bbl = o.Name;
             var lot = GetLot(bbl);
+            if (lot == null) continue;
             lot.AddToModel(o2);
             RhinoApp.WriteLine("Restored Lot {0} from database.", bbl);
             break;

@@ -25,7 +25,7 @@ namespace UDTools.Export
             SaveFileDialog ofd = new SaveFileDialog
             {
                 Title = "Export Site Data",
-                Filter = ".csv",
+                Filter = "CSV files (*.csv)|*.csv",
                 FileName = thisScenarioName,
                 DefaultExt = ".csv",
                 InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop)

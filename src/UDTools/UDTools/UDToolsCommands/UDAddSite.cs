@@ -75,6 +75,8 @@ namespace UDTools.Commands
                     zl = SelectCustomZoningLot(doc);
                     break;
             }
+            if (zl == null) return Result.Cancel;
+            if (zl.Boundary2D == null) return Result.Failure;
             List<string> lotIDs = new List<string>();
             if (zl.TaxLots != null)
             {
@@ -125,10 +127,12 @@ namespace UDTools.Commands
                     Result assignRc = AssignZonesByGeometry(doc, scenarios, curSite);
                     if (assignRc == Result.Success) break;
                     RhinoApp.WriteLine("No districts found, falling back to manual entry method.");
-                    AssignZonesByEntry(doc, scenarios, curSite);
+                    rc = AssignZonesByEntry(doc, scenarios, curSite);
+                    if (rc != Result.Success) return rc;
                     break;
                 case "EnterEach":
-                    AssignZonesByEntry(doc, scenarios, curSite);
+                    rc = AssignZonesByEntry(doc, scenarios, curSite);
+                    if (rc != Result.Success) return rc;
                     break;
             }
 
@@ -224,9 +228,9 @@ namespace UDTools.Commands
             go.SetCommandPrompt("Pick closed polyline to use as the Zoning Lot.");
             go.GeometryFilter = filter;
             go.AcceptNothing(true);
-            go.Get();
+            if (go.Get() != GetResult.Object) return null;
             Polyline pline;
-            go.Objects().ElementAt(0).Curve().TryGetPolyline(out pline);
+            if (!go.Objects().ElementAt(0).Curve().TryGetPolyline(out pline)) return null;
             doc.Objects.UnselectAll();
 
             List<int> frontDxList = PickZoningLotEdges(doc, "Front", pline);
@@ -257,6 +261,7 @@ namespace UDTools.Commands
                 Point3d testPoint = gp.Point();
                 Line[] lbSegs = bounds.GetSegments(); // "lot boundary segments"
                 int lsCnt = lbSegs.Count();
+                int registeredCnt = dxList.Count;
                 for (int l = 0; l < lsCnt; l++)
                 {
                     Line ls = lbSegs[l];
@@ -269,7 +274,7 @@ namespace UDTools.Commands
                         break;
                     }
                 }
-                if (dxList.Count == 0)
+                if (dxList.Count == registeredCnt)
                 {
                     RhinoApp.WriteLine("No lot line found, try again.");
                 }
@@ -287,7 +292,7 @@ namespace UDTools.Commands
             GetObject go = new GetObject();
             go.SetCommandPrompt("Pick closed polyline(s) to use as the Zoning Lot.");
             go.GeometryFilter = filter;
-            go.GetMultiple(1, 20); // Minimum of 1 to pick, maximum 20
+            if (go.GetMultiple(1, 20) != GetResult.Object) return null; // Minimum of 1 to pick, maximum 20
 
             // Get the tax lot objects
             var tls = go.Objects();

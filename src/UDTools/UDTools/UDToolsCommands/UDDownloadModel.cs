@@ -75,7 +75,7 @@ namespace UDTools.Commands
             var response = UDToolsServer.PostRequest("/model", serializePayload);
             try
             {
-                data = JsonConvert.DeserializeObject<SiteModelResponse>(response).data;
+                data = JsonConvert.DeserializeObject<SiteModelResponse>(response)?.data ?? data;
             }
             catch (JsonReaderException ex)
             {
@@ -83,6 +83,8 @@ namespace UDTools.Commands
             }
 
             var file = File3dm.FromByteArray(data);
+            if (file == null)
+                return Result.Failure;
 
             // Save model to file ...
             SaveFileDialog saveDg = new SaveFileDialog
@@ -90,7 +92,8 @@ namespace UDTools.Commands
                 DefaultExt = ".3dm"
             };
 
-            saveDg.ShowSaveDialog();
+            if (!saveDg.ShowSaveDialog())
+                return Result.Cancel;
 
             string path = saveDg.FileName;
 

@@ -27,12 +27,13 @@ namespace UDTools.Commands
             {
                 DefaultExt = ".csv",
                 FileName = $"{timestamp}_SCN-{scenarioID}.csv",
-                Filter = "*.csv",
+                Filter = "CSV files (*.csv)|*.csv",
                 Title = "Export Scenario as CSV",
                 InitialDirectory = modelDir
             };
 
-            saveDg.ShowSaveDialog();
+            if (!saveDg.ShowSaveDialog())
+                return Result.Cancel;
 
             // Create the output file based on Scenario data
             CSV.ExportScenarioCSV(saveDg.FileName);
@@ -50,12 +51,13 @@ namespace UDTools.Commands
             {
                 DefaultExt = ".xlsx",
                 FileName = $"{timestamp}_rwcds.xlsx",
-                Filter = "*.xlsx",
+                Filter = "Excel workbooks (*.xlsx)|*.xlsx",
                 InitialDirectory = modelDir,
                 Title = "Export RWCDS Workbook"
             };
 
-            saveDg.ShowSaveDialog();
+            if (!saveDg.ShowSaveDialog())
+                return Result.Cancel;
 
             string outpath = saveDg.FileName;
             FileStream fout = new FileStream(outpath, FileMode.Create, FileAccess.Write);
@@ -102,12 +104,10 @@ namespace UDTools.Commands
             switch (listStrategyIndex)
             {
                 case 0:
-                    ExportStudyXLSX(p, doc);
-                    return Result.Success;
+                    return ExportStudyXLSX(p, doc);
 
                 case 1:
-                    ExportScenarioCSV(p, doc);
-                    return Result.Success;
+                    return ExportScenarioCSV(p, doc);
 
                 default:
                     return Result.Failure;

@@ -12,8 +12,7 @@ namespace UDTools.Commands
 
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            Shapefile.ImportTaxLots(doc);
-            return Result.Success;
+            return Shapefile.ImportTaxLots(doc);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace UDTools.Commands
 
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            CSV.Sites();
+            if (!CSV.Sites()) return Result.Cancel;
             BoundsOverlayConduit.Enabled = true;
             doc.Views.Redraw();
             RhinoApp.WriteLine($"Successfully imported {UDToolsPlugin.Instance.SiteTable.Count} sites from file");

@@ -11,7 +11,7 @@ namespace UDTools.Commands
 
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            CSV.Zoning();
+            if (!CSV.Zoning()) return Result.Cancel;
 
             return Result.Success;
         }

@@ -55,7 +55,7 @@ namespace UDTools.Commands
                 // Allow unselected user input for point on map to use for Street View
                 GetPoint gp = new GetPoint();
                 gp.SetCommandPrompt("Pick location");
-                gp.Get();
+                if (gp.Get() != GetResult.Point) return Result.Cancel;
                 Point3d pt = gp.Point();
 
                 if (go.OptionIndex() == optionStreetView)
