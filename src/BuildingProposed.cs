@@ -58,7 +58,7 @@ namespace UDTools.Models
                 
                 var floorGoal = floorGoals[0];
 
-                var floor = MakeFloor(reductionGeom, buildingHeight + floorGoal.Height, floorGoal.Height, floorGoal.Use);
+                var floor = MakeFloor(reductionGeom, envelopeBbox.Min.Z + buildingHeight + floorGoal.Height, floorGoal.Height, floorGoal.Use);
                 if (!floor.IsValid) { break; }
                 var isResidential = floor.Use.Category == UseCategory.Residential;
                 var floorZFA = CalcHelpers.GFAToZFA(floor.GFA, floor.EntranceLevel, isResidential);

@@ -147,7 +147,7 @@ namespace UDTools
                     foreach (var scenarioLayer in Enum.GetValues(typeof(ScenarioLayer)))
                     {
                         var layerValues = GetScenarioLayerProperties((ScenarioLayer)scenarioLayer);
-                        if (layer.FullPath.Contains(layerValues.Item1)) { layer.Color = layerValues.Item2; }
+                        if (layer.FullPath.Split(new string[] { "::" }, StringSplitOptions.None).Contains(layerValues.Item1)) { layer.Color = layerValues.Item2; }
                     }
                 }
             }
@@ -188,7 +188,7 @@ namespace UDTools
             foreach (var lyr in sublayers)
             {
                 var breps = GetSiteLayerBreps(lyr.FullPath, site);
-                d.Add(lyr.Name, breps);
+                d[lyr.Name] = d.ContainsKey(lyr.Name) ? d[lyr.Name].Concat(breps).ToList() : breps;
             }
             return d;
         }

@@ -77,9 +77,9 @@ namespace UDTools.Helpers
                 outerCurves.Add(outerBrep);
             }
             ground.ForEach((g) => CoerceBrepOrientation(g));
-            var groundDiff = Brep.CreateBooleanIntersection(outerCurves, ground, tolerance).ToList();
+            var groundDiff = Brep.CreateBooleanIntersection(outerCurves, ground, tolerance)?.ToList() ?? new List<Brep>();
 
-            ground = Brep.CreateBooleanDifference(ground, outerCurves, tolerance).ToList();
+            ground = Brep.CreateBooleanDifference(ground, outerCurves, tolerance)?.ToList() ?? ground;
 
             var genAttributes = new Rhino.DocObjects.ObjectAttributes();
 

@@ -361,7 +361,7 @@ namespace UDTools.Models
                     if (MIH == true)
                     {
                         BaseHeightMax = 105;
-                        BuildingHeightMax = 115;
+                        BuildingHeightMax = 145;
                     }
 
                 }
@@ -455,8 +455,8 @@ namespace UDTools.Models
                     BuildingHeightMax = (float)75;
                     if (MIH == true)
                     {
-                        BaseHeightMax = _height_sd50100169;
-                        BuildingHeightMax = _height_sd50100169;
+                        BaseHeightMax = 65;
+                        BuildingHeightMax = 75;
                     }
                 }
 
@@ -466,8 +466,8 @@ namespace UDTools.Models
                     BuildingHeightMax = 75;
                     if (MIH == true)
                     {
-                        BaseHeightMax = _height_sd50100169;
-                        BuildingHeightMax = _height_sd50100169;
+                        BaseHeightMax = 65;
+                        BuildingHeightMax = 75;
                     }
 
                 }
@@ -1344,7 +1344,7 @@ namespace UDTools.Models
                         {
                             BaseHeightMin = 125;
                             BaseHeightMax = 155;
-                            BuildingHeightMax = 210;
+                            BuildingHeightMax = 215;
                         }
 
                         if (MIH == false && StreetType == false)

@@ -31,10 +31,10 @@ namespace UDTools.Helpers
         {
 
             // Get top faces with normal vectors
-            var iso = geom.Faces.Where(f => f.NormalAt(0.5, 0.5).Z == 1);
+            var iso = geom.Faces.Where(f => f.NormalAt(0.5, 0.5).Z > 0.999);
 
             // Collect area from the outer loop (ignores atriums)
-            return (int)AreaMassProperties.Compute((Curve)iso.ToList()[0].OuterLoop.To2dCurve()).Area;
+            return (int)AreaMassProperties.Compute((Curve)iso.ToList()[0].OuterLoop.To3dCurve()).Area;
         }
 
         public static int MeasureGFA(List<Brep> geoms)

@@ -127,7 +127,7 @@ namespace UDTools.Helpers
                 .Match(wkt).Groups[2].ToString();
 
             var points = new List<Point3d>();
-            foreach (var pt in polygon.Replace(")", "").Replace("(", "").Split(','))
+            foreach (var pt in polygon.Split(')')[0].Replace("(", "").Split(','))
             {
                 var ptcomp = pt.Trim().Split(' ');
                 double Z = z ? Convert.ToDouble(ptcomp[2]) : 0;
@@ -141,7 +141,7 @@ namespace UDTools.Helpers
         public static Point PointToRhPoint(string wkt, bool z = false)
         {
             string zString = z ? " Z" : "";
-            var pointRaw = new Regex($@"(POINT{zString}\()([\(\)\d\.\,\s\(]*)(\))")
+            var pointRaw = new Regex($@"(POINT{zString}\()([\(\)\d\.\,\-\s\(]*)(\))")
                 .Match(wkt).Groups[2].ToString().Trim().Split(' ');
 
             double Z = z ? Convert.ToDouble(pointRaw[2]) : 0;

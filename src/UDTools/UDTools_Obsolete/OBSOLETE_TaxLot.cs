@@ -27,10 +27,10 @@ namespace UDTools.Models
             this.Office = pl.OfficeArea.GetValueOrDefault();
             this.LocalRetail = pl.RetailArea.GetValueOrDefault();
             this.CommercialOther = pl.GarageArea.GetValueOrDefault();
-            this.Commercial = (pl.OfficeArea + pl.GarageArea + pl.RetailArea).GetValueOrDefault();
+            this.Commercial = this.Office + this.CommercialOther + this.LocalRetail;
             this.Industrial = pl.FactryArea.GetValueOrDefault();
             this.Warehouse = pl.StrgeArea.GetValueOrDefault();
-            this.Manufacturing = (pl.StrgeArea + pl.FactryArea).GetValueOrDefault();
+            this.Manufacturing = this.Warehouse + this.Industrial;
             this.Total = pl.BldgArea.GetValueOrDefault();
             this.Block = pl.Block;
             this.Lot = pl.Lot;

@@ -116,14 +116,14 @@ namespace UDTools.Models
                 case "NoAction":
                     if (modelBreps > 0)
                     {
-                        ApplyModel();
+                        ApplyModel(scenario);
                     } else
 					{
                         ApplyPluto();
                     }
                     break;
                 default:
-					ApplyModel();
+					ApplyModel(scenario);
                     break;
             }
             ZoningLot.ZonesScenario = Rules.ID;
@@ -134,8 +134,8 @@ namespace UDTools.Models
             CountResidentialUnits();
 
             CalculateUtilizedFAR();
-            CalculateParking();
-            CalculateLoading();
+            CalculateParking(scenario);
+            CalculateLoading(scenario);
             CalculateBikeParking();
         }
 
@@ -185,7 +185,7 @@ namespace UDTools.Models
             }
         }
 
-        private void ApplyModel()
+        private void ApplyModel(Scenario s)
         {
             // important values
             var lots = TryGetLots();
@@ -198,7 +198,6 @@ namespace UDTools.Models
             Dims.Reset();
 
 			UDToolsPlugin p = UDToolsPlugin.Instance;
-            Scenario s = p.ScenarioTable[p.ScenarioCurrent];
             var sublayers = LayerManager.GetSiteSublayerBreps(s.GetLayerName(), this);
             var props = GetType().GetProperties();
             int count = 1;
@@ -405,10 +404,9 @@ namespace UDTools.Models
             Counts.ResidentialUnits = ZFA.Residential / UDToolsPlugin.Instance.Assumptions.RESIDENTIALUNITAREA;
         }
 
-        private void CalculateParking()
+        private void CalculateParking(Scenario s)
         {
 			UDToolsPlugin p = UDToolsPlugin.Instance;
-            Scenario s = p.ScenarioTable[p.ScenarioCurrent];
             ZoningRules r = Scenarios[s];
 
             // parking spaces (saving facility commercial for later loading)
@@ -430,11 +428,11 @@ namespace UDTools.Models
             ParkingRequired.Area = ParkingRequired.SpacesTotal * p.Assumptions.PARKINGSPACEAREA;
         }
 
-        private void CalculateLoading()
+        private void CalculateLoading(Scenario s)
         {
 			UDToolsPlugin p = UDToolsPlugin.Instance;
-            Scenario s = p.ScenarioTable[p.ScenarioCurrent];
             ZoningRules r = Scenarios[s];
+            LoadingRequired.Reset();
 
             // loading spaces (use special loading thresholds, then combine with parking totals)
             if (r.CommunityFacilityLoading > 0) LoadingRequired.SpacesCommunityFacility = (int)System.Math.Floor((double)(ZFA.CommunityFacility / r.CommunityFacilityLoading));

@@ -37,7 +37,7 @@ namespace UDTools.Models
             get { return _Total; }
             set
             {
-                SetPropertyField("TotalGFA", ref _Total, value);
+                SetPropertyField(nameof(Total), ref _Total, value);
             }
         }
         public event PropertyChangedEventHandler PropertyChanged;

@@ -30,15 +30,17 @@ namespace Rhino.Geometry
                     {
                         if (!Open)
                         {
-                            faces.Add(new BrepFace(new Vector3d(0, 0, 1), Slab.Ring(p.Shell, 0, true)));
-                            faces.Add(new BrepFace(new Vector3d(0, 0, -1), Slab.Ring(p.Shell, 0, true)));
+                            faces.Add(new BrepFace(new Vector3d(0, 0, 1), Slab.Ring(p.Shell, s.Top, true)));
+                            faces.Add(new BrepFace(new Vector3d(0, 0, -1), Slab.Ring(p.Shell, s.Bottom, true)));
                         }
                         foreach (var ring in p.Holes.Select(h => Slab.Ring(h, 0, false)).Prepend(Slab.Ring(p.Shell, 0, true)))
                         {
                             for (int i = 0; i < ring.N; i++)
                             {
                                 var d = ring.Pts[i + 1] - ring.Pts[i];
-                                var side = new[] { new Point3d(0, s.Bottom, 0), new Point3d(d.Length, s.Bottom, 0), new Point3d(d.Length, s.Top, 0), new Point3d(0, s.Top, 0), new Point3d(0, s.Bottom, 0) };
+                                var a = ring.Pts[i];
+                                var b = ring.Pts[i + 1];
+                                var side = new[] { new Point3d(a.X, a.Y, s.Bottom), new Point3d(b.X, b.Y, s.Bottom), new Point3d(b.X, b.Y, s.Top), new Point3d(a.X, a.Y, s.Top), new Point3d(a.X, a.Y, s.Bottom) };
                                 faces.Add(new BrepFace(new Vector3d(d.Y, -d.X, 0) * (1 / d.Length), new PolylineCurve(side)));
                             }
                         }
@@ -160,7 +162,7 @@ namespace Rhino.Geometry
             this.curve = curve;
         }
 
-        public Curve To2dCurve()
+        public Curve To3dCurve()
         {
             return curve.DuplicateCurve();
         }

@@ -43,7 +43,7 @@ namespace UDTools.Models {
         public ZoningEnvelope (Brep geom, Scenario scenario) {
             UDToolsPlugin plugin = UDToolsPlugin.Instance;
             Geom = geom;
-            Scenario = plugin.ScenarioTable.ElementAt(plugin.ScenarioCurrent);
+            Scenario = scenario;
         }
 
         public static Brep Build (Site site, Scenario scenario) {

@@ -59,6 +59,7 @@ namespace UDTools.Models {
             AvailableZFA = new AreaProperties();
 
             GetZonesExisting(lots);
+            if (Boundary2D == null) return;
 
             GetArea();
             GetBasePlane();
@@ -112,11 +113,10 @@ namespace UDTools.Models {
 
             // Get set of boundaries after union
             Curve[] crvBounds = Curve.CreateBooleanUnion(lotCurves, 0.01);
-            if (crvBounds.Count() > 1) {
+            if (crvBounds.Count() != 1) {
                 return null;
             } else {
-                crvBounds.ElementAt(0).TryGetPolyline(out Polyline bounds);
-                return bounds;
+                return crvBounds.ElementAt(0).TryGetPolyline(out Polyline bounds) ? bounds : null;
             }
         }
         private void GetArea() {
@@ -135,7 +135,7 @@ namespace UDTools.Models {
         public void EvaluateLotLines() {
             UDToolsPlugin plugin = UDToolsPlugin.Instance;
 
-            Boundary2D.ToNurbsCurve().CoerceCurveDirection();
+            if (Boundary2D.ToNurbsCurve().ClosedCurveOrientation() == CurveOrientation.Clockwise) Boundary2D.Reverse();
 
             ClearAllLotLines();
             List<Curve> bounds = new List<Curve>();
@@ -159,17 +159,17 @@ namespace UDTools.Models {
                 double tolerance = 0.1;
                 var segCrv = line.ToNurbsCurve();
 
-                blockMergedContaining.ClosestPoint(segCrv.PointAtStart, out double tStart, tolerance);
-                blockMergedContaining.ClosestPoint(segCrv.PointAtNormalizedLength(0.5), out double tMid, tolerance);
-                blockMergedContaining.ClosestPoint(segCrv.PointAtEnd, out double tEnd, tolerance);
+                bool onStart = blockMergedContaining.ClosestPoint(segCrv.PointAtStart, out double tStart, tolerance);
+                bool onMid = blockMergedContaining.ClosestPoint(segCrv.PointAtNormalizedLength(0.5), out double tMid, tolerance);
+                bool onEnd = blockMergedContaining.ClosestPoint(segCrv.PointAtEnd, out double tEnd, tolerance);
 
-                if (tStart >= 0 && tMid >= 0 && tEnd >= 0) {
+                if (onStart && onMid && onEnd) {
                     FrontLotLines.Edges2D.Add(segCrv);
 
                     Line rearLotLine = new Line(segCrv.PointAtStart, segCrv.PointAtEnd);
                     Vector3d rearLotDirection = rearLotLine.Direction;
                     frontLotLineDirections.Add(rearLotDirection);
-                } else if (tStart >= 0 || tEnd >= 0) { // some edge is contained in the overall block
+                } else if (onStart || onEnd) { // some edge is contained in the overall block
                     SideLotLines.Edges2D.Add(segCrv);
                 } else {
                     remainingLotLines.Add(segCrv);
@@ -182,7 +182,7 @@ namespace UDTools.Models {
                 frontLotLineDirections.ToList().ForEach(frontLotLineDirection => {
                     //Front to Rear -- using vector angles to compute  because vector direction dot product can check silly negatives, as showns with the more confusing function of CompareDirection()
                     double vecAngle = Vector3d.VectorAngle(frontLotLineDirection, thisDirection);
-                    if (0 <= vecAngle && vecAngle <= 0.79 || 2.36 <= vecAngle && vecAngle <= 3.142) {
+                    if ((0 <= vecAngle && vecAngle <= 0.79 || 2.36 <= vecAngle && vecAngle <= 3.142) && !RearLotLines.Edges2D.Contains(l)) {
                         RearLotLines.Edges2D.Add(l);
                     }
                 });
