@@ -28,9 +28,10 @@ namespace UDTools.Tests
         {
             Reset();
             var path = Temp("rwcds.xlsx");
-            var output = Type(TwoSites("UDExportData", "", path));
+            var output = Type(TwoSites("UDExportData", "", path, "UDExportData", "", "", "UDExportData", "Format=ScenarioCsv", "", ""));
 
             Assert.Contains($"Wrote study to {path}.", output);
+            Assert.Equal(2, output.Split(new[] { "UDExportData finished: Cancel" }, System.StringSplitOptions.None).Length - 1);
             var wb = new XSSFWorkbook(path);
             Assert.Equal(new[] { "Existing", "NoAction", "WithAction", "Increment", "SitesLots", "Lots" },
                 Enumerable.Range(0, wb.NumberOfSheets).Select(i => wb.GetSheetName(i)));

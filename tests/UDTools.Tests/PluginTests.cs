@@ -102,10 +102,16 @@ namespace UDTools.Tests
         [Fact]
         public void AddingAndSettingScenarios()
         {
+            var model = Temp("parking.3dm");
+            File.WriteAllText(model, "{\"layers\":[{\"path\":\"MODEL::BASE::2D::parkinglot\",\"color\":\"#000000\"}]}");
             Reset();
-            var output = Type("UDAddScenario", "Study1", "UDAddScenario", "UseDefaults", "UDSetScenario", "NoAction", "UDSetScenario", "Nope", "UDCheckLayers");
+            var output = Type("Open", model, "UDAddScenario", "Study1", "UDAddScenario", "UseDefaults", "UDAddScenario", "",
+                "UDSetScenario", "NoAction", "UDSetScenario", "Nope", "UDCheckLayers",
+                (Action)(() => Assert.Equal(System.Drawing.Color.DarkGray, LayerManager.GetModelLayer("MODEL::BASE::2D::parkinglot").Color)));
 
             Assert.Contains("Current Scenarios: Study1, Existing, NoAction, WithAction", output);
+            Assert.Contains("UDAddScenario finished: Cancel", output);
+            Assert.Equal(4, Plugin.ScenarioTable.Count);
             Assert.Contains("Scenario NoAction is now current.", output);
             Assert.Contains("Scenario Nope not found, please try again.", output);
             Assert.Contains("UDCheckLayers finished: Success", output);
@@ -132,8 +138,9 @@ namespace UDTools.Tests
         public void LoadedZoneRulesOverrideTheCalculator()
         {
             Reset();
-            var output = Type("UDLoadZoneRules", Path.Combine(Data, "zoning", "rules.csv"));
+            var output = Type("UDLoadZoneRules", Path.Combine(Data, "zoning", "rules.csv"), "UDLoadZoneRules", "");
             Assert.Contains("Added Custom Zone: R6A", output);
+            Assert.Contains("UDLoadZoneRules finished: Cancel", output);
 
             var loaded = new ZoningCalculator().Lookup("R6A");
             var builtIn = new ZoningCalculator().Lookup("R7A");
@@ -145,6 +152,20 @@ namespace UDTools.Tests
             Assert.Equal(3f, original.ResidentialFAR);
             Assert.Equal(70f, original.BldgHeightMax);
             Assert.Equal(4f, builtIn.ResidentialFAR);
+        }
+
+        [Fact]
+        public void BuiltInRulesWithHousingAndQualityGroundFloor()
+        {
+            Reset();
+            var r7x = new ZoningCalculator { MIH = true, QGF = true }.Lookup("R7X");
+            var r8b = new ZoningCalculator { MIH = true }.Lookup("R8B");
+            var r10 = new ZoningCalculator { QGF = true, StreetType = true }.Lookup("R10");
+
+            Assert.Equal(145f, r7x.BldgHeightMax);
+            Assert.Equal(65f, r8b.BaseHeightMax);
+            Assert.Equal(75f, r8b.BldgHeightMax);
+            Assert.Equal(215f, r10.BldgHeightMax);
         }
 
         [Fact]

@@ -81,13 +81,18 @@ namespace UDTools.Tests
             try
             {
                 var output = Type("UDTools", "SetServerUrl", $"http://localhost:{port}", "", (Action)(() => Plugin.SiteBounds = Bounds),
-                    "UDDownloadModel", "Geometry=Full", "", full, "UDImportModel", "", mapOnly, "Open", full, "Yes",
-                    "UDTools", "SetServerUrl", "http://localhost:1", "", "UDRestoreModel", "");
+                    "UDDownloadModel", "Geometry=Full", "", full, "UDImportModel", "", mapOnly, "UDDownloadModel", "", "", "Open", full, "Yes",
+                    "UDTools", "SetServerUrl", "http://localhost:1", "", "UDRestoreModel", "", "UDDownloadModel", "", "UDImportModel", "");
 
                 Assert.Contains($"Downloaded site model and saved to {full}", output);
                 Assert.Contains("Restored Lot 3012340042 from database.", output);
                 Assert.Contains("Restored model.", output);
                 Assert.Contains("Error fetching data via GET", output);
+                // A cancelled save, then the server out of reach: nothing written, no crash.
+                Assert.Contains("UDDownloadModel finished: Cancel", output);
+                Assert.Contains("UDDownloadModel finished: Failure", output);
+                Assert.Contains("UDImportModel finished: Failure", output);
+                Assert.DoesNotContain("Command failed", output);
                 Assert.Equal(6, Plugin.TaxLotTable.Count);
                 Assert.Equal(11520, Plugin.TaxLotTable.Single(l => l.Name == "3012340001").Total);
                 Assert.Equal("990080,190100", (string)JObject.Parse(File.ReadAllText(full))["strings"]["UDToolsOrigin"]);

@@ -39,9 +39,11 @@ namespace UDTools.Tests
         public void AShapefileInAnotherProjectionIsRefused()
         {
             Reset();
-            var output = Type("UDImportShapefile", Path.Combine(Data, "mappluto", "foreign.shp"));
+            var output = Type("UDImportShapefile", Path.Combine(Data, "mappluto", "foreign.shp"), "UDImportShapefile", "");
 
             Assert.Contains("The provided file must be in the NAD_1983_StatePlane_New_York_Long_Island_FIPS_3104_Feet coordinate system (EPSG:2263). Please reproject and try again", output);
+            Assert.Contains("UDImportShapefile finished: Failure", output);
+            Assert.Contains("UDImportShapefile finished: Cancel", output);
             Assert.Empty(Plugin.TaxLotTable);
         }
 
@@ -49,9 +51,10 @@ namespace UDTools.Tests
         public void RestoringLotsFromMapPluto()
         {
             Reset();
-            var output = Type("UDImportShapefile", MapPluto, "UDRestoreModel", "Source=Mappluto", "", MapPluto);
+            var output = Type("UDImportShapefile", MapPluto, "UDRestoreModel", "Source=Mappluto", "", MapPluto, "UDRestoreModel", "Source=Mappluto", "", "");
 
             Assert.Contains("Restored Lot 3012340004 from MapPLUTO", output);
+            Assert.Contains("UDRestoreModel finished: Cancel", output);
             Assert.Equal(4, Plugin.TaxLotTable.Count);
             Assert.Equal(6, Plugin.TaxLotTable.Single(l => l.Name == "3012340004").ResidentialUnits);
         }

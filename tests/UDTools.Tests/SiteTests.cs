@@ -27,22 +27,28 @@ namespace UDTools.Tests
         public void RestoringLotsFromPluto()
         {
             Reset();
-            var output = Type(OpenBlock());
+            var output = Type(OpenBlock("UDRestoreModel", "Source=Pluto", "", ""));
 
             Assert.Contains("Restored Lot 3012340042 from PLUTO", output);
+            Assert.Contains("UDRestoreModel finished: Cancel", output);
             Assert.Equal(6, Plugin.TaxLotTable.Count);
             var lot = Plugin.TaxLotTable.Single(l => l.Name == "3012340001");
             Assert.Equal(8640, lot.Residential);
             Assert.Equal(2880, lot.Commercial);
             Assert.Equal(5000, lot.TaxLotArea, 6);
             Assert.Equal("R6A, , , ", lot.ZonesExisting);
+            // Lot 41 has no garage or factory area: the known retail and storage areas still count.
+            var retail = Plugin.TaxLotTable.Single(l => l.Name == "3012340041");
+            Assert.Equal(2880, retail.Commercial);
+            Assert.Equal(500, retail.Manufacturing);
         }
 
         [Fact]
         public void AddingSitesByTaxLots()
         {
             Reset();
-            var output = Type(TwoSites("UDAddScenario"));
+            var output = Type(TwoSites("UDAddScenario", "UDAddSite", "S3", "", "!", "UDAddSite", "S4", "", "3012340001 3012340003", "",
+                "UDAddSite", "S5", "", "3012340004", "", "Method=EnterEach", "", "R6A", "!"));
 
             Assert.Contains("No districts found, falling back to manual entry method.", output);
             Assert.Contains("Draw text 'S1' at (-42.5, -50.0)", output);
@@ -53,6 +59,10 @@ namespace UDTools.Tests
             Assert.Equal(new[] { "3012340001", "3012340002" }, s1.LotIDs);
             Assert.Equal(new[] { "R6A", "R6A", "R7A" }, Plugin.ScenarioTable.Select(s => s1.Scenarios[s].ID));
             Assert.Equal("R6A", Site("S2").Scenarios[Plugin.ScenarioTable[2]].ID);
+            // Cancelled lot selection, lots that are not one zoning lot, cancelled zoning entry: no site.
+            Assert.Contains("UDAddSite finished: Failure", output);
+            Assert.DoesNotContain("Command failed", output);
+            Assert.Equal(new[] { "S1", "S2" }, Plugin.SiteTable.Select(s => s.ID));
         }
 
         [Fact]
@@ -86,10 +96,12 @@ namespace UDTools.Tests
         public void AddingACustomZoningLot()
         {
             Reset();
-            var output = Type(OpenBlock("UDAddScenario", "Study", "UDAddSite", "C1", "Method=SelectCustom", "", "3012340004",
+            var output = Type(OpenBlock("UDAddScenario", "Study", "UDAddSite", "C0", "Method=SelectCustom", "", "",
+                "UDAddSite", "C1", "Method=SelectCustom", "", "3012340004",
                 "32,-99", "", "44,-50", "21,-50", "", "32,-1", "", "", "R6A"));
 
             Assert.Contains("Successfully registered rear lot line segment.", output);
+            Assert.Contains("UDAddSite finished: Cancel", output);
             var lot = Site("C1").ZoningLot;
             Assert.True(lot.IsFictional);
             Assert.Equal(2500, lot.Area, 6);
@@ -165,6 +177,22 @@ namespace UDTools.Tests
         }
 
         [Fact]
+        public void MassingInARaisedEnvelope()
+        {
+            Reset();
+            Type(TwoSites("UDSetScenario", "WithAction", "UDSetSite", "S2", "UDGenerateEnvelope",
+                (Action)(() => LayerManager.GetSiteLayerBreps("MODEL::SCN_WithAction::envelope", Site("S2")).Single().Translate(new Vector3d(0, 0, 10))),
+                "UDGenerateMassing", "",
+                // The floors stack from the envelope's base at 10 ft: the ground floor to 25 ft, four more to 65 ft.
+                (Action)(() =>
+                {
+                    var ground = LayerManager.GetSiteLayerBreps("MODEL::SCN_WithAction::COMMUNITYFACILITY::03_unknown", Site("S2")).Single();
+                    Assert.Equal(10, ground.GetBoundingBox(true).Min.Z, 6);
+                    Assert.Equal(65, LayerManager.GetSiteLayerBreps("MODEL::SCN_WithAction::RESIDENTIAL::02_unknown", Site("S2")).Max(f => f.GetBoundingBox(true).Max.Z), 6);
+                })));
+        }
+
+        [Fact]
         public void ApplyingScenarios()
         {
             Reset();
@@ -201,17 +229,23 @@ namespace UDTools.Tests
                     Assert.Equal(13, s1.Counts.ResidentialUnits);
                     Assert.Equal(2, s1.Counts.Lots);
                     Assert.Equal(12, s1.ParkingRequired.SpacesTotal);
-                })));
+                    Assert.Equal(1, s1.LoadingRequired.SpacesTotal);
+                }),
+                // WithAction's built-in R7A asks for no loading berths.
+                "UDSetScenario", "WithAction", "UDApplyScenario",
+                (Action)(() => Assert.Equal(0, Site("S1").LoadingRequired.SpacesTotal))));
         }
 
         [Fact]
         public void LoadingSites()
         {
             Reset();
-            var output = Type(OpenBlock("UDLoadSites", System.IO.Path.Combine(Data, "model", "sites.csv")));
+            var output = Type(OpenBlock("UDLoadSites", System.IO.Path.Combine(Data, "model", "sites.csv"), "UDLoadSites", ""));
 
             Assert.Contains("Using existing Lot: 3012340002.", output);
+            Assert.Contains("The lots of Site S3 do not form one Zoning Lot.", output);
             Assert.Contains("Successfully imported 2 sites from file", output);
+            Assert.Contains("UDLoadSites finished: Cancel", output);
             Assert.Equal(new[] { "Existing", "NoAction", "WithAction" }, Plugin.ScenarioTable.Select(s => s.ID));
             Assert.Equal(7500, Site("S1").ZoningLot.Area, 6);
             Assert.Equal("R7A", Site("S2").Scenarios[Plugin.ScenarioTable[2]].ID);
