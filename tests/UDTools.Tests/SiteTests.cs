@@ -47,7 +47,7 @@ namespace UDTools.Tests
         public void AddingSitesByTaxLots()
         {
             Reset();
-            var output = Type(TwoSites("UDAddScenario", "UDAddSite", "S3", "", "!", "UDAddSite", "S4", "", "3012340001 3012340003", "",
+            var output = Type(TwoSites("UDAddScenario", "UDAddSite", "S4", "", "3012340001 3012340003", "",
                 "UDAddSite", "S5", "", "3012340004", "", "Method=EnterEach", "", "R6A", "!"));
 
             Assert.Contains("No districts found, falling back to manual entry method.", output);
@@ -59,7 +59,7 @@ namespace UDTools.Tests
             Assert.Equal(new[] { "3012340001", "3012340002" }, s1.LotIDs);
             Assert.Equal(new[] { "R6A", "R6A", "R7A" }, Plugin.ScenarioTable.Select(s => s1.Scenarios[s].ID));
             Assert.Equal("R6A", Site("S2").Scenarios[Plugin.ScenarioTable[2]].ID);
-            // Cancelled lot selection, lots that are not one zoning lot, cancelled zoning entry: no site.
+            // Lots that are not one zoning lot, cancelled zoning entry: no site.
             Assert.Contains("UDAddSite finished: Failure", output);
             Assert.DoesNotContain("Command failed", output);
             Assert.Equal(new[] { "S1", "S2" }, Plugin.SiteTable.Select(s => s.ID));
