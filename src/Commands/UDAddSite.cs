@@ -266,8 +266,8 @@ namespace UDTools.Commands
                 {
                     Line ls = lbSegs[l];
                     Point3d closePt = ls.ClosestPoint(testPoint, true);
-                    double distParam = testPoint.DistanceTo(closePt);
-                    if (distParam < distTolerance)
+                    double distance = testPoint.DistanceTo(closePt);
+                    if (distance < distTolerance)
                     {
                         dxList.Add(l);
                         RhinoApp.WriteLine($"Successfully registered {lotLineType.ToLower()} lot line segment.");

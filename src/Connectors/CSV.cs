@@ -156,10 +156,10 @@ namespace UDTools.Connectors
         {
             var izr = UDToolsPlugin.Instance;
 
-            var (xLoc, yLoc, rhColor) = LayerManager.GetBaseLayerProperties(BaseLayer.TaxLot);
+            var (taxlotName, taxlotLayer, taxlotColor) = LayerManager.GetBaseLayerProperties(BaseLayer.TaxLot);
             // Collect lot objects on the layer outlined in the addon file
-            var cached = LayerManager.GetLayerObjects(doc, yLoc);
-            var nameList = cached.Select(o => o.Name);
+            var objects = LayerManager.GetLayerObjects(doc, taxlotLayer);
+            var nameList = objects.Select(o => o.Name);
 
             var dialog = new OpenFileDialog();
             if (!dialog.ShowOpenDialog()) return false;
@@ -185,15 +185,15 @@ namespace UDTools.Connectors
                 foreach (PlutoLot lot in plutoRecords)
                 {
                     var bblstring = lot.BBL.ToString("F0");
-                    var matchedObject = cached
+                    var matchedObject = objects
                         .Where(l => l.Name == bblstring)
                         .FirstOrDefault();
                     if (matchedObject != null)
                     {
                         RhinoApp.WriteLine($"Restored Lot {lot.BBL.ToString()} from PLUTO");
                         var matchedRef = new ObjRef(matchedObject);
-                        var zoningLot = new TaxLot(lot, matchedRef);
-                        izr.TaxLotTable.Add(zoningLot);
+                        var newLot = new TaxLot(lot, matchedRef);
+                        izr.TaxLotTable.Add(newLot);
 
                     }
                 }

@@ -58,7 +58,7 @@ namespace UDTools.Connectors
 
         byte[] contents;
 
-        var routes = new Dictionary<string, string>()
+        var contentTypes = new Dictionary<string, string>()
         {
           { ".html", "text/html" },
           { ".css", "text/css" },
@@ -75,8 +75,8 @@ namespace UDTools.Connectors
         if (pathMatch != null)
         {
           using BinaryReader stream = new BinaryReader(assembly.GetManifestResourceStream(pathMatch));
-          var matchedRoutes = routes.Where(t => pathMatch.EndsWith(t.Key)).Select(t => t.Value);
-          res.ContentType = matchedRoutes.First();
+          var matchedContentTypes = contentTypes.Where(t => pathMatch.EndsWith(t.Key)).Select(t => t.Value);
+          res.ContentType = matchedContentTypes.First();
           res.ContentEncoding = Encoding.UTF8;
           contents = stream.ReadBytes((int)stream.BaseStream.Length);
         }

@@ -98,7 +98,7 @@ namespace UDTools.Connectors
 
       foreach (var o in objects)
       {
-        var o2 = new Rhino.DocObjects.ObjRef[1] { new Rhino.DocObjects.ObjRef(doc, o.Id) };
+        var modelGeoms = new Rhino.DocObjects.ObjRef[1] { new Rhino.DocObjects.ObjRef(doc, o.Id) };
 
         switch (sl)
         {
@@ -106,7 +106,7 @@ namespace UDTools.Connectors
             var bbl = o.Name;
             var lot = GetLot(bbl);
             if (lot == null) continue;
-            lot.AddToModel(o2);
+            lot.AddToModel(modelGeoms);
             RhinoApp.WriteLine("Restored Lot {0} from database.", bbl);
             break;
           default:

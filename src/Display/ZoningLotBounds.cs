@@ -12,7 +12,7 @@ namespace UDTools.Display
             var izr = UDToolsPlugin.Instance;
             // NOTES: https://developer.rhino3d.com/api/RhinoCommon/html/T_Rhino_Display_DisplayConduit.htm
 
-            var teal = Color.Blue;
+            var color = Color.Blue;
 
             foreach (var site in izr.SiteTable)
             {
@@ -21,8 +21,8 @@ namespace UDTools.Display
                 // Convert Two-D Bounds to Client
                 Point2d textCoord = e.Display.Viewport.WorldToClient(center);
                 // Draw Text [NOTE: this isnt sensitive to scale / bounds so I'm just drawing site id]
-                e.Display.Draw2dText(site.ID, teal, textCoord, true, 16);
-                e.Display.DrawCurve(crv, teal, thickness: 2);
+                e.Display.Draw2dText(site.ID, color, textCoord, true, 16);
+                e.Display.DrawCurve(crv, color, thickness: 2);
 
             }
         }

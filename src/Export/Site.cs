@@ -22,7 +22,7 @@ namespace UDTools.Export
 
             string thisScenarioName = scenario.ID ?? "";
 
-            SaveFileDialog ofd = new SaveFileDialog
+            SaveFileDialog saveDg = new SaveFileDialog
             {
                 Title = "Export Site Data",
                 Filter = "CSV files (*.csv)|*.csv",
@@ -31,10 +31,10 @@ namespace UDTools.Export
                 InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop)
             };
 
-            if (!ofd.ShowSaveDialog())
+            if (!saveDg.ShowSaveDialog())
                 return;
 
-            using (var thisStreamWriter = new StreamWriter(ofd.FileName))
+            using (var thisStreamWriter = new StreamWriter(saveDg.FileName))
             {
                 using (var csv = new CsvWriter(thisStreamWriter, CultureInfo.InvariantCulture))
                 {

@@ -33,11 +33,11 @@ namespace UDTools.Helpers
         }
 
 
-        public static void CoerceCurveDirection(this Curve i)
+        public static void CoerceCurveDirection(this Curve curve)
         {
-            if (i.ClosedCurveOrientation() == CurveOrientation.Clockwise)
+            if (curve.ClosedCurveOrientation() == CurveOrientation.Clockwise)
             {
-                i.Reverse();
+                curve.Reverse();
             }
         }
 
@@ -66,7 +66,7 @@ namespace UDTools.Helpers
 
             var doc = RhinoDoc.ActiveDoc;
 
-            var outerCurves = new List<Brep>();
+            var outerBreps = new List<Brep>();
             foreach (var b in inputCurves)
             {
                 // First, make sure the curve is CCW if end user used non-CCW input curve.
@@ -74,12 +74,12 @@ namespace UDTools.Helpers
                 CoerceCurveDirection(b);
                 var outerBrep = Extrusion.Create(b, projectHeight, true).ToBrep();
                 CoerceBrepOrientation(outerBrep);
-                outerCurves.Add(outerBrep);
+                outerBreps.Add(outerBrep);
             }
             ground.ForEach((g) => CoerceBrepOrientation(g));
-            var groundDiff = Brep.CreateBooleanIntersection(outerCurves, ground, tolerance)?.ToList() ?? new List<Brep>();
+            var groundDiff = Brep.CreateBooleanIntersection(outerBreps, ground, tolerance)?.ToList() ?? new List<Brep>();
 
-            ground = Brep.CreateBooleanDifference(ground, outerCurves, tolerance)?.ToList() ?? ground;
+            ground = Brep.CreateBooleanDifference(ground, outerBreps, tolerance)?.ToList() ?? ground;
 
             var genAttributes = new Rhino.DocObjects.ObjectAttributes();
 

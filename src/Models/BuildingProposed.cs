@@ -68,8 +68,8 @@ namespace UDTools.Models
                 var canAcceptZFATotal = floorZFA <= availableZfaTotal;
 
                 var canAcceptHeightAddition = buildingHeight + floorGoal.Height <= bboxHeight;
-                var breakValue = canAcceptZFAByCategory & canAcceptZFATotal & canAcceptHeightAddition;
-                if (!breakValue) { break; }
+                var canAcceptFloor = canAcceptZFAByCategory & canAcceptZFATotal & canAcceptHeightAddition;
+                if (!canAcceptFloor) { break; }
 
                 buildingHeight += floorGoal.Height;
                 floors.Add(floor);

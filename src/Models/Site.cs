@@ -107,7 +107,7 @@ namespace UDTools.Models
                 .Where(i => (majorUses.Contains(i.Key)))
                 .Count();
 
-            var Rules = Scenarios[scenario];
+            var rules = Scenarios[scenario];
             switch (scenario.ID)
             {
                 case "Existing":
@@ -126,7 +126,7 @@ namespace UDTools.Models
 					ApplyModel(scenario);
                     break;
             }
-            ZoningLot.ZonesScenario = Rules.ID;
+            ZoningLot.ZonesScenario = rules.ID;
 
             // applies to current & future
             Counts.Lots = TryGetLots().Count; // count lots
@@ -202,22 +202,22 @@ namespace UDTools.Models
             var props = GetType().GetProperties();
             int count = 1;
 
-            foreach (var layer_sp in sublayers)
+            foreach (var sublayer in sublayers)
             {
-                string key_s = layer_sp.Key;
-                List<Brep> list = layer_sp.Value;
+                string sublayerName = sublayer.Key;
+                List<Brep> breps = sublayer.Value;
                 HashSet<string> hasHotel = new HashSet<string>(); // keeps hotel area from being counted twice
                 string majorUse = "";
-                string majorKey = key_s.Substring(0, 2); // e.g. "01_apt"
-                string minorKey = key_s.Split('_').ElementAtOrDefault(1); // e.g. "01_apt"
+                string majorKey = sublayerName.Substring(0, 2); // e.g. "01_apt"
+                string minorKey = sublayerName.Split('_').ElementAtOrDefault(1); // e.g. "01_apt"
 
-                foreach (Brep brep in list)
+                foreach (Brep brep in breps)
                 {
                     // pre-calcs
                     var bbox = brep.GetBoundingBox(true);
                     var base_0 = (double)ZoningLot.BasePlaneElevation;
                     bool isFirstStorey = bbox.Min.Z - 5 < base_0 && base_0 < bbox.Min.Z + 5;
-                    if (!key_s.Contains("envelope"))
+                    if (!sublayerName.Contains("envelope"))
                     {
                         height = Math.Max(height, bbox.Max.Z - baseElevation);
                     }
@@ -366,7 +366,7 @@ namespace UDTools.Models
                     }
 
                     // parking, loading, bike (outside indiv area conditionals)
-                    switch (key_s)
+                    switch (sublayerName)
                     {
                         case "parking":
                             GFA.Parking += gfa_i;

@@ -85,8 +85,6 @@ namespace UDTools.Models
 
         public void RunScript()
         {
-            int _height_sd50100169 = 2000;
-
             // set FAR
             ResidentialFAR = 0.0;
             CommunityFAR = 0.0;
@@ -842,7 +840,7 @@ namespace UDTools.Models
                 CommunityFAR = 10;
                 BaseHeightMin = 60;
                 BaseHeightMax = 85;
-                BuildingHeightMax = _height_sd50100169;
+                BuildingHeightMax = ZoningEnvelope.AbsoluteHeightMax;
                 
                 ReadMe = "No limit of Building Height for R9D." +
                     "If facing elevated rail, BaseHeightMin=15, BaseHeightMax=25." +

@@ -166,9 +166,9 @@ namespace UDTools.Models {
                 if (onStart && onMid && onEnd) {
                     FrontLotLines.Edges2D.Add(segCrv);
 
-                    Line rearLotLine = new Line(segCrv.PointAtStart, segCrv.PointAtEnd);
-                    Vector3d rearLotDirection = rearLotLine.Direction;
-                    frontLotLineDirections.Add(rearLotDirection);
+                    Line frontLotLine = new Line(segCrv.PointAtStart, segCrv.PointAtEnd);
+                    Vector3d frontLotDirection = frontLotLine.Direction;
+                    frontLotLineDirections.Add(frontLotDirection);
                 } else if (onStart || onEnd) { // some edge is contained in the overall block
                     SideLotLines.Edges2D.Add(segCrv);
                 } else {
