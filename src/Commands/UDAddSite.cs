@@ -284,7 +284,6 @@ namespace UDTools.Commands
 
         private ZoningLot SelectZoningLotByModelTaxLots(RhinoDoc doc)
         {
-            Site newSite = new Site();
             ObjectType filter = ObjectType.Curve;
             UDToolsPlugin plugin = UDToolsPlugin.Instance;
 
@@ -295,7 +294,6 @@ namespace UDTools.Commands
             if (go.GetMultiple(1, 20) != GetResult.Object) return null; // Minimum of 1 to pick, maximum 20
 
             // Get the tax lot objects
-            var tls = go.Objects();
             var tlIds = new List<System.Guid>();
             for (int i = 0; i < go.ObjectCount; i++) {
                tlIds.Add(go.Object(i).ObjectId);
@@ -303,7 +301,6 @@ namespace UDTools.Commands
 
             // Get list of TaxLot objects corresponding to Rhino objects
             var taxlots = new List<TaxLot>();
-            var lotIds = new List<string>();
             tlIds.ForEach(delegate (System.Guid id)
             {
                 RhinoObject obj = doc.Objects.Find(id);
@@ -312,9 +309,6 @@ namespace UDTools.Commands
                     .FirstOrDefault(l => l.Name == geomId);
                 if (lot != null) {
                     taxlots.Add(lot);
-                }
-                if (geomId != null) { 
-                    lotIds.Add(geomId);
                 }
             });
 

@@ -20,7 +20,6 @@ namespace UDTools.Commands
 
             List<string> excludeTypes = new List<string>();
             bool isFlatten = false;
-            List<string> layerNames = new List<string>();
 
             byte[] data = new byte[0];
 
@@ -69,8 +68,8 @@ namespace UDTools.Commands
 
             var serializeDict = new Dictionary<string, string>();
             serializeDict["bounds"] = $"SRID=2263;{p.SiteBounds}";
-            serializeDict["exclude"] = $"{exclude}";
-            serializeDict["flatten"] = $"{isFlatten.ToString().ToLower()}";
+            serializeDict["exclude"] = exclude;
+            serializeDict["flatten"] = isFlatten.ToString().ToLower();
             var serializePayload = JsonConvert.SerializeObject(serializeDict);
             var response = UDToolsServer.PostRequest("/model", serializePayload);
             try

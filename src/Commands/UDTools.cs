@@ -108,9 +108,6 @@ namespace UDTools.Commands
               plugin.Settings.SetString("UDToolsServerUrl", url);
 
               RhinoApp.WriteLine("Server is set to {0}.", url);
-
-              // check for url
-              var test = plugin.Settings.GetString("UDToolsServerUrl");
             }
             else
             {

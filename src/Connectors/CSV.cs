@@ -22,9 +22,6 @@ namespace UDTools.Connectors
         {
             var izr = UDToolsPlugin.Instance;
 
-            // Get List of Free Lot names
-            var lotList = RhinoDoc.ActiveDoc.Layers.Select((layer) => layer.ToString());
-
             // Nonblocking pop up. Allows user to export CSV and then import new Sites CSV and have them placed.
             var openFile = new OpenFileDialog();
             if (!openFile.ShowOpenDialog()) return false;
@@ -159,7 +156,6 @@ namespace UDTools.Connectors
             var (taxlotName, taxlotLayer, taxlotColor) = LayerManager.GetBaseLayerProperties(BaseLayer.TaxLot);
             // Collect lot objects on the layer outlined in the addon file
             var objects = LayerManager.GetLayerObjects(doc, taxlotLayer);
-            var nameList = objects.Select(o => o.Name);
 
             var dialog = new OpenFileDialog();
             if (!dialog.ShowOpenDialog()) return false;
@@ -208,8 +204,6 @@ namespace UDTools.Connectors
         {
 
             var izr = UDToolsPlugin.Instance;
-            var currentScenario = izr.ScenarioTable[izr.ScenarioCurrent];
-
             var sites = izr.SiteTable;
             izr.ApplyScenario();
 

@@ -44,7 +44,7 @@ namespace UDTools.Connectors
     public void Initialize()
     {
       var assembly = Assembly.GetExecutingAssembly();
-      var resources = assembly.GetManifestResourceNames().Cast<string>();
+      var resources = assembly.GetManifestResourceNames();
       var servedResources = resources.Where(s => s.StartsWith("UDTools.Connectors.Dashboard"));
 
       this.httpsv.OnGet += (object sender, HttpRequestEventArgs e) =>

@@ -44,7 +44,7 @@ namespace UDTools.Connectors
                     {
                         object value = pi.GetValue(siteRWCDS);
                         string valueToSet = value != null ? value.ToString() : "";
-                        siteRow.CreateCell(i4).SetCellValue(valueToSet); ;
+                        siteRow.CreateCell(i4).SetCellValue(valueToSet);
                     }
                 }
             }

@@ -22,7 +22,6 @@ namespace UDTools.Connectors
 
       OpenFileDialog ofd = new OpenFileDialog();
       if (!ofd.ShowOpenDialog()) return Rhino.Commands.Result.Cancel;
-      string path = ofd.FileName;
       ProjectionInfo fileProjInfo = ProjectionInfo.Open(ofd.FileName.Replace(".shp", ".prj"));
       string targetCoords = "NAD_1983_StatePlane_New_York_Long_Island_FIPS_3104_Feet";
       string targetEPSG = "2263";
@@ -77,8 +76,6 @@ namespace UDTools.Connectors
       var (taxlotName, taxlotLayer, taxlotColor) = LayerManager.GetBaseLayerProperties(BaseLayer.TaxLot);
       var objects = LayerManager.GetLayerObjects(doc, taxlotLayer);
 
-      var objectNames = objects.Select(o => o.Name);
-
       OpenFileDialog ofd = new OpenFileDialog();
       if (!ofd.ShowOpenDialog()) return false;
       plugin.TaxLotTable.Clear();
@@ -89,7 +86,6 @@ namespace UDTools.Connectors
       {
         PlutoLot pl = PlutoLot.FromDataRow(feature.DataRow);
 
-        var (taxlotLname, taxlotLlayer, taxlotLcolor) = LayerManager.GetBaseLayerProperties(BaseLayer.TaxLot);
         var bblstring = pl.BBL.ToString("F0");
         var match = objects.Where(l => l.Name == bblstring).FirstOrDefault();
 

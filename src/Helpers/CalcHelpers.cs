@@ -34,7 +34,7 @@ namespace UDTools.Helpers
             var iso = geom.Faces.Where(f => f.NormalAt(0.5, 0.5).Z > 0.999);
 
             // Collect area from the outer loop (ignores atriums)
-            return (int)AreaMassProperties.Compute((Curve)iso.ToList()[0].OuterLoop.To3dCurve()).Area;
+            return (int)AreaMassProperties.Compute(iso.ToList()[0].OuterLoop.To3dCurve()).Area;
         }
 
         public static int MeasureGFA(List<Brep> geoms)
@@ -57,7 +57,6 @@ namespace UDTools.Helpers
             var forwardDoc = new JObject();
             var izr = UDToolsPlugin.Instance;
 
-            var forwardScenario = izr.ScenarioTable.ToList();
             var forwardSites = izr.SiteTable.ToList();
             foreach (var scenario in izr.ScenarioTable)
             {

@@ -12,10 +12,8 @@ namespace UDTools.Helpers
             var offset = originString.Split(',').Select(double.Parse).ToArray();
             var xOffset = offset[0];
             var yOffset = offset[1];
-            var xCoord = xOffset;
-            var yCoord = yOffset;
-            double xSP = localX + xCoord;
-            double ySP = localY + yCoord;
+            double xSP = localX + xOffset;
+            double ySP = localY + yOffset;
             // EPSG 2263 is NYC Long Island State Plane (Feet)
             ProjectionInfo sourceOriginalProj = ProjectionInfo.FromEpsgCode(2263);
             // EPSG 4326 is DD (the common Lat / Long)

@@ -41,7 +41,7 @@ namespace UDTools.Models
             {
                 FloorGoals row = FloorGoalsTable[i];
                 double ht = row.Height;
-                ZoningUse u = (ZoningUse)row.Use;
+                ZoningUse u = row.Use;
                 string lvl = string.Format("Floor {0}: {1}, {2}, {3}'", i + 1, u.Group, u.Label, ht);
                 sList.Add(lvl);
             }

@@ -159,13 +159,11 @@ namespace UDTools.Models
 
             foreach (TaxLot l in outLots)
             {
-                var lp_all = lotProps;
-                foreach (var lp in lp_all)
+                foreach (var lp in lotProps)
                 {
                     var ap_all = props
                         .Where(ap => ap.Name == lp.Name)
                         .Where(ap => ap.PropertyType == lp.PropertyType);
-                    var listofap = ap_all.ToList();
                     foreach (var ap in ap_all)
                     {
                         if (ignoreProps.Contains(ap.Name)) continue;
@@ -188,9 +186,8 @@ namespace UDTools.Models
         private void ApplyModel(Scenario s)
         {
             // important values
-            var lots = TryGetLots();
             double height = 0;
-            double baseElevation = (double)ZoningLot.BasePlaneElevation;
+            double baseElevation = ZoningLot.BasePlaneElevation;
 
             // make sure we're fresh
             GFA.Reset();
@@ -199,8 +196,6 @@ namespace UDTools.Models
 
 			UDToolsPlugin p = UDToolsPlugin.Instance;
             var sublayers = LayerManager.GetSiteSublayerBreps(s.GetLayerName(), this);
-            var props = GetType().GetProperties();
-            int count = 1;
 
             foreach (var sublayer in sublayers)
             {
@@ -215,8 +210,7 @@ namespace UDTools.Models
                 {
                     // pre-calcs
                     var bbox = brep.GetBoundingBox(true);
-                    var base_0 = (double)ZoningLot.BasePlaneElevation;
-                    bool isFirstStorey = bbox.Min.Z - 5 < base_0 && base_0 < bbox.Min.Z + 5;
+                    bool isFirstStorey = bbox.Min.Z - 5 < baseElevation && baseElevation < bbox.Min.Z + 5;
                     if (!sublayerName.Contains("envelope"))
                     {
                         height = Math.Max(height, bbox.Max.Z - baseElevation);
@@ -380,7 +374,6 @@ namespace UDTools.Models
                         default:
                             break;
                     }
-                    count++;
                 }
             }
 
@@ -410,13 +403,13 @@ namespace UDTools.Models
             ZoningRules r = Scenarios[s];
 
             // parking spaces (saving facility commercial for later loading)
-            int s_res = (int)System.Math.Floor((double)(Counts.ResidentialUnits * r.ResidentialParkingPct));
+            int s_res = (int)System.Math.Floor(Counts.ResidentialUnits * r.ResidentialParkingPct);
             ParkingRequired.SpacesResidential = s_res > r.ResidentialParkingWaiver ? s_res : 0;
-            int s_comfac = (int)System.Math.Floor((double)(ZFA.CommunityFacility / r.CommunityFacilityParkingFactor));
+            int s_comfac = (int)System.Math.Floor(ZFA.CommunityFacility / r.CommunityFacilityParkingFactor);
             ParkingRequired.SpacesCommunityFacility = s_comfac > r.CommunityFacilityParkingWaiver ? s_comfac : 0;
-            int s_comm = (int)System.Math.Floor((double)(ZFA.Commercial / r.CommercialParkingFactor));
+            int s_comm = (int)System.Math.Floor(ZFA.Commercial / r.CommercialParkingFactor);
             ParkingRequired.SpacesCommercial = s_comm > r.CommercialParkingWaiver ? s_comm : 0;
-            int s_man = (int)System.Math.Floor((double)(ZFA.Manufacturing / r.ManufacturingParkingFactor));
+            int s_man = (int)System.Math.Floor(ZFA.Manufacturing / r.ManufacturingParkingFactor);
             ParkingRequired.SpacesManufacturing = s_man > r.ManufacturingParkingWaiver ? s_man : 0;
 
             int total_s = 
@@ -435,9 +428,9 @@ namespace UDTools.Models
             LoadingRequired.Reset();
 
             // loading spaces (use special loading thresholds, then combine with parking totals)
-            if (r.CommunityFacilityLoading > 0) LoadingRequired.SpacesCommunityFacility = (int)System.Math.Floor((double)(ZFA.CommunityFacility / r.CommunityFacilityLoading));
-            if (r.CommercialLoading > 0) LoadingRequired.SpacesCommercial = (int)System.Math.Floor((double)(ZFA.Commercial / r.CommercialLoading));
-            if (r.ManufacturingLoading > 0) LoadingRequired.SpacesManufacturing = (int)System.Math.Floor((double)(ZFA.Manufacturing / r.ManufacturingLoading));
+            if (r.CommunityFacilityLoading > 0) LoadingRequired.SpacesCommunityFacility = (int)System.Math.Floor(ZFA.CommunityFacility / r.CommunityFacilityLoading);
+            if (r.CommercialLoading > 0) LoadingRequired.SpacesCommercial = (int)System.Math.Floor(ZFA.Commercial / r.CommercialLoading);
+            if (r.ManufacturingLoading > 0) LoadingRequired.SpacesManufacturing = (int)System.Math.Floor(ZFA.Manufacturing / r.ManufacturingLoading);
             
             int total_s =  LoadingRequired.SpacesCommunityFacility + LoadingRequired.SpacesCommercial + LoadingRequired.SpacesManufacturing;
             LoadingRequired.SpacesTotal = total_s;
@@ -454,9 +447,9 @@ namespace UDTools.Models
             double commFacFac = 10000; //1 per 10,000 gsf
             double commFac = 10000; //1 per 10,000 gsf
 
-            BikeParkingRequired.SpacesResidential = (int)System.Math.Floor((double)(Counts.ResidentialUnits * resFac));
-            BikeParkingRequired.SpacesCommunityFacility = (int)System.Math.Floor((double)(ZFA.CommunityFacility / commFacFac));
-            BikeParkingRequired.SpacesCommercial = (int)System.Math.Floor((double)(ZFA.Commercial / commFac));
+            BikeParkingRequired.SpacesResidential = (int)System.Math.Floor(Counts.ResidentialUnits * resFac);
+            BikeParkingRequired.SpacesCommunityFacility = (int)System.Math.Floor(ZFA.CommunityFacility / commFacFac);
+            BikeParkingRequired.SpacesCommercial = (int)System.Math.Floor(ZFA.Commercial / commFac);
 
             int total_s = BikeParkingRequired.SpacesResidential + BikeParkingRequired.SpacesCommunityFacility + BikeParkingRequired.SpacesCommercial;
             if (total_s > minSpaces)

@@ -396,7 +396,7 @@ namespace UDTools.Models
                 {
                     ResidentialFAR = 7.2;
                 }
-                CommunityFAR = (float)6.5;
+                CommunityFAR = 6.5;
                 BaseHeightMin = 60;
                 if (QGF == false)
                 {
@@ -450,7 +450,7 @@ namespace UDTools.Models
                 if (QGF == false)
                 {
                     BaseHeightMax = 65;
-                    BuildingHeightMax = (float)75;
+                    BuildingHeightMax = 75;
                     if (MIH == true)
                     {
                         BaseHeightMax = 65;

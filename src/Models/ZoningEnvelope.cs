@@ -41,7 +41,6 @@ namespace UDTools.Models {
         }
 
         public ZoningEnvelope (Brep geom, Scenario scenario) {
-            UDToolsPlugin plugin = UDToolsPlugin.Instance;
             Geom = geom;
             Scenario = scenario;
         }
@@ -199,7 +198,7 @@ namespace UDTools.Models {
                 offsetEdge = offsets[0];
             } else {
                 var offsetEdges = Curve.JoinCurves(offsets);
-                offsetEdge = (Curve)offsetEdges.GetValue(0); // need to join just in case the offset is made of line+arc(s)
+                offsetEdge = offsetEdges[0]; // need to join just in case the offset is made of line+arc(s)
             }
 
             List<Curve> space = new List<Curve>();

@@ -102,8 +102,6 @@ namespace UDTools.Models {
             ZonesExisting = string.Join(", ", zones);
         }
         private Polyline GetBoundary (List<TaxLot> lots) {
-            RhinoDoc doc = RhinoDoc.ActiveDoc;
-
             // Send lot curves to list
             List<Curve> lotCurves = new List<Curve>();
             foreach (TaxLot lot in lots) {
@@ -159,9 +157,9 @@ namespace UDTools.Models {
                 double tolerance = 0.1;
                 var segCrv = line.ToNurbsCurve();
 
-                bool onStart = blockMergedContaining.ClosestPoint(segCrv.PointAtStart, out double tStart, tolerance);
-                bool onMid = blockMergedContaining.ClosestPoint(segCrv.PointAtNormalizedLength(0.5), out double tMid, tolerance);
-                bool onEnd = blockMergedContaining.ClosestPoint(segCrv.PointAtEnd, out double tEnd, tolerance);
+                bool onStart = blockMergedContaining.ClosestPoint(segCrv.PointAtStart, out _, tolerance);
+                bool onMid = blockMergedContaining.ClosestPoint(segCrv.PointAtNormalizedLength(0.5), out _, tolerance);
+                bool onEnd = blockMergedContaining.ClosestPoint(segCrv.PointAtEnd, out _, tolerance);
 
                 if (onStart && onMid && onEnd) {
                     FrontLotLines.Edges2D.Add(segCrv);
